@@ -1,0 +1,37 @@
+using System;
+using System.Windows;
+using Portal.State;
+
+namespace Portal.UI;
+
+public partial class TargetStatusWindow : Window
+{
+    private readonly TargetStats _target;
+
+    public TargetStatusWindow(TargetStats target)
+    {
+        InitializeComponent();
+        _target = target ?? throw new ArgumentNullException(nameof(target));
+        // PropertyChanged may be raised from a non-UI thread, so the refresh is marshalled to the
+        // UI thread. This handler is never detached, so the target object keeps a reference to the
+        // window.
+        _target.PropertyChanged += (_, _) => Dispatcher.Invoke(Refresh);
+        Refresh();
+    }
+
+    private void Refresh()
+    {
+        // Without a target, every line except the name is blanked.
+        TargetName.Text = _target.HasTarget ? _target.Name : "No target";
+        TargetLevel.Text = _target.HasTarget ? $"Level {_target.Level}" : "";
+        TargetHp.Text = _target.HasTarget ? $"HP: {_target.Hp}/{_target.MaxHp}" : "";
+        TargetStatus.Text = _target.HasTarget
+            ? (_target.IsDead ? "Dead" : "Alive")
+            : "";
+    }
+
+    private void CloseButton_Click(object sender, RoutedEventArgs e)
+    {
+        Close();
+    }
+}
