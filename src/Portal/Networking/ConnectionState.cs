@@ -1,0 +1,15 @@
+namespace Portal.Networking;
+
+public enum ConnectionState
+{
+    Disconnected,
+    Connecting,
+    Connected,
+    /// <summary>The socket failed to open or broke without a close handshake.</summary>
+    Faulted
+}
+
+public sealed class ConnectionStateChangedEventArgs(ConnectionState newState) : EventArgs
+{
+    public ConnectionState NewState { get; } = newState;
+}
