@@ -6,8 +6,11 @@ public sealed record CommandRequestPayload(string Command);
 /// <summary>Payload of "command.response": how the server took the command.</summary>
 public sealed record CommandResponsePayload(string Status);
 
-/// <summary>Payload of "text.output": text for the terminal, which may carry ANSI or pipe colour codes.</summary>
-public sealed record TextOutputPayload(string? CorrelationId, string Text);
+/// <summary>
+/// Payload of "text.output": text for the terminal, which may carry ANSI or pipe colour codes, and
+/// the chat channel it came on (a ChatChannel name; null for plain output).
+/// </summary>
+public sealed record TextOutputPayload(string? CorrelationId, string Text, string? Channel = null);
 
 /// <summary>Payload of "command.prompt": the character's state after a command.</summary>
 public sealed record CommandPromptPayload(
