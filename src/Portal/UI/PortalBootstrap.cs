@@ -407,19 +407,12 @@ public sealed class PortalBootstrap : IAsyncDisposable {
                                 try {
                                     while (!combined.Token.IsCancellationRequested) {
                                         await Task.Delay(100, combined.Token).ConfigureAwait(false);
-                                        // A found entry records a sample here. In practice
-                                        // OnCommandResponse removes the entry first, so the usual
-                                        // exit is the ContainsKey check below.
+                                        // OnCommandResponse records the sample and removes the
+                                        // entry, which ends this wait.
                                         lock (_pendingPingsLock) {
-                                            if (_pendingPings.TryGetValue(pingCorrelationId, out var sentTime)) {
-                                                var ms = (DateTime.UtcNow - sentTime).TotalMilliseconds;
-                                                RecordLatencySample(ms);
-                                                try { _viewModel.Latency = $"{ms:F0} ms"; } catch { }
-                                                _pendingPings.Remove(pingCorrelationId);
+                                            if (!_pendingPings.ContainsKey(pingCorrelationId)) {
+                                                break;
                                             }
-                                        }
-                                        if (!_pendingPings.ContainsKey(pingCorrelationId)) {
-                                            break;
                                         }
                                     }
                                 } catch (OperationCanceledException) {

@@ -18,7 +18,9 @@ public sealed class PortalSettings
     private static readonly JsonSerializerOptions JsonOptions = new()
     {
         WriteIndented = true,
-        PropertyNameCaseInsensitive = true
+        PropertyNameCaseInsensitive = true,
+        // Loading fills the initializers' dictionaries, so their keys keep ignoring case.
+        PreferredObjectCreationHandling = System.Text.Json.Serialization.JsonObjectCreationHandling.Populate
     };
 
     private const string FolderName = "Portal";

@@ -68,10 +68,6 @@ namespace Portal.UI
 
         public IReadOnlyList<(string Key, string DisplayName)> Presets { get; } = TerminalColorPresets.PresetList;
 
-        /// <summary>
-        /// LoadFromSettings never re-identifies the preset, so this key stays selected after
-        /// construction until a preset is applied, restored or a color edit changes it.
-        /// </summary>
         private string _selectedPreset = "PortalDefault";
 
         public ObservableCollection<SettingsPreviewLine> PreviewLines { get; } = new();
@@ -198,7 +194,7 @@ namespace Portal.UI
 
         // --- Live terminal preview ---------------------------------------
 
-        public Brush PreviewBackground => ColorBrush(_terminalBackground, "#B30B1019");
+        public Brush PreviewBackground => ColorBrush(_terminalBackground, "#B3000000");
         public Brush PreviewForeground => ColorBrush(DraftColor("default"), "#DCE4ED");
         /// <summary>
         /// An empty or whitespace family previews as Consolas, which matches the value Save
@@ -356,6 +352,7 @@ namespace Portal.UI
             string acct = AccountKey;
             foreach (var row in AllColorRows())
                 row.LoadHex(s.GetTerminalColor(acct, row.Key));
+            SelectedPreset = TerminalColorPresets.IdentifyPreset(CurrentColorSnapshot());
 
             // _loading is cleared before the dirty flag is reset, so nothing that runs afterwards
             // during loading can leave the copy marked dirty.

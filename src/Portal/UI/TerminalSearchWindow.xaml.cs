@@ -5,8 +5,7 @@ namespace Portal.UI;
 public partial class TerminalSearchWindow : Window
 {
     /// <summary>
-    /// Read after the window closes; both buttons close it, so the caller cannot tell Find Next
-    /// from Close by this value.
+    /// Read after the window closes; ShowDialog returns true only for Find Next.
     /// </summary>
     public string SearchText => SearchBox.Text;
 
@@ -19,6 +18,7 @@ public partial class TerminalSearchWindow : Window
 
     private void FindNextButton_Click(object sender, RoutedEventArgs e)
     {
+        DialogResult = true;
         Close();
     }
 

@@ -15,10 +15,9 @@ public sealed class TextTrigger
     public Color HighlightColor { get; set; } = Colors.Yellow;
     public TimeSpan Cooldown { get; set; } = TimeSpan.FromSeconds(5);
     /// <summary>
-    /// Starting at now means a new trigger cannot fire until its first cooldown (5 seconds by
-    /// default) has passed.
+    /// Starting at MinValue lets a new trigger fire at once.
     /// </summary>
-    public DateTimeOffset LastFired { get; set; } = DateTimeOffset.UtcNow;
+    public DateTimeOffset LastFired { get; set; } = DateTimeOffset.MinValue;
 
     /// <summary>
     /// A zero cooldown lets the trigger fire on every matching line.

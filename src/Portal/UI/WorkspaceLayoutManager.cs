@@ -98,8 +98,7 @@ namespace Portal.UI
 
         public void DeleteProfile(string name)
         {
-            // Unlike Save and Load, the name is not trimmed or defaulted here, so " work " will
-            // not find "work.json".
+            name = string.IsNullOrWhiteSpace(name) ? DefaultProfile : name.Trim();
             var path = Path.Combine(LayoutDir, name + ".json");
             if (File.Exists(path))
             {

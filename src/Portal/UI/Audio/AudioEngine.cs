@@ -178,9 +178,9 @@ namespace Portal.UI.Audio
 
             lock (_gate)
             {
-                if (!_activeLoops.TryGetValue(eventId, out voiceId))
+                if (!_registry.TryResolveEvent(eventId, out AudioCue cue) || cue == null
+                    || !_activeLoops.Remove(cue.CueKey, out voiceId))
                     return;
-                _activeLoops.Remove(eventId);
             }
 
             // _voices is read here outside _gate.
@@ -434,8 +434,6 @@ namespace Portal.UI.Audio
             string? oldVoiceId = null;
             lock (_gate)
             {
-                // Lookup uses cue.CueKey while StopLoop looks up by eventId, so the two only match
-                // when the event id equals the cue key.
                 if (_activeLoops.TryGetValue(cue.CueKey, out oldVoiceId) && _voices.TryGetValue(oldVoiceId, out var oldVoice))
                 {
                     oldVoice.FadeTo(0, crossfadeSeconds, stopOnComplete: true);
@@ -443,24 +441,17 @@ namespace Portal.UI.Audio
             }
 
             // Start new loop
-            var voiceId = cue.CueKey; // Use cue key as voice ID for loops
+            // Each loop voice has its own id, so the old voice ending after a crossfade removes
+            // only itself (RemoveVoice also clears its loop entry).
+            var voiceId = Guid.NewGuid().ToString("N");
             var voice = new PlaybackVoice(voiceId, cue, cue.Category, cue.Priority, isLooping: true);
             voice.PlaybackEnded += (s, e) =>
             {
                 RemoveVoice(voiceId);
-                // Clean up loop tracking
-                lock (_gate)
-                {
-                    _activeLoops.Remove(cue.CueKey);
-                }
             };
             voice.PlaybackFailed += (s, e) =>
             {
                 RemoveVoice(voiceId);
-                lock (_gate)
-                {
-                    _activeLoops.Remove(cue.CueKey);
-                }
                 AudioDiagnostics.CueSkipped(cue.CueKey, PlayResult.Failed, "loop playback failed");
             };
 
@@ -472,10 +463,7 @@ namespace Portal.UI.Audio
             if (crossfadeSeconds > 0 && oldVoiceId != null)
             {
                 // Start at 0 and fade in
-                voice.OpenAndPlay(assetPath ?? string.Empty, 0);
-                // OpenAndPlay's result is not used on this path; IsPlaying is the success check
-                // instead.
-                if (!voice.IsPlaying)
+                if (!voice.OpenAndPlay(assetPath ?? string.Empty, 0))
                 {
                     AudioDiagnostics.CueSkipped(cue.CueKey, PlayResult.MissingAsset);
                     return PlayResult.MissingAsset;

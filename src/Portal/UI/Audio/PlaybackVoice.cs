@@ -41,7 +41,7 @@ public sealed class PlaybackVoice : IDisposable
 
     public bool IsFading { get { lock (_gate) return _fadeSecondsRemaining > 0; } }
 
-    /// <summary>Raised when a non-looping clip plays through to its end naturally.</summary>
+    /// <summary>Raised when a non-looping clip plays through to its end, or a fade stops the voice.</summary>
     public event EventHandler? PlaybackEnded;
 
     /// <summary>Raised when the underlying player fails to open or decode the clip.</summary>
@@ -131,7 +131,10 @@ public sealed class PlaybackVoice : IDisposable
                 _isFadingOut = false;
                 _fadeTimer.Stop();
                 if (_stopWhenFadeComplete && _targetVolume <= 0)
+                {
                     Stop();
+                    PlaybackEnded?.Invoke(this, EventArgs.Empty);
+                }
                 return;
             }
 
@@ -196,7 +199,10 @@ public sealed class PlaybackVoice : IDisposable
                 _isFadingOut = false;
                 _fadeTimer.Stop();
                 if (_stopWhenFadeComplete && _targetVolume <= 0)
+                {
                     Stop();
+                    PlaybackEnded?.Invoke(this, EventArgs.Empty);
+                }
                 return;
             }
 

@@ -154,11 +154,10 @@ public sealed class RadioPlayerService : IDisposable
         }
 
         // Custom stations must be loaded before favorites so that favorite ids naming custom
-        // stations can be resolved; here favorites load first, so only predefined ids resolve at
-        // construction.
+        // stations can be resolved.
         LoadSettings();
-        LoadFavorites();
         LoadCustomStations();
+        LoadFavorites();
     }
 
     public bool IsAvailable => _player is not null;
@@ -640,7 +639,7 @@ public sealed class RadioPlayerService : IDisposable
         }
         else if (string.Equals(rawTitle, stationName, StringComparison.OrdinalIgnoreCase))
         {
-            rawTitle = stationName;
+            rawTitle = string.Empty;
             artist = string.Empty;
         }
 
@@ -656,12 +655,11 @@ public sealed class RadioPlayerService : IDisposable
         bool changed;
         lock (_sync)
         {
-            // Genre is not compared, so a genre-only change updates NowPlaying without raising
-            // MetadataChanged.
             changed =
                 nowPlayingValue.Title != _nowPlaying.Title ||
                 nowPlayingValue.Artist != _nowPlaying.Artist ||
                 nowPlayingValue.Album != _nowPlaying.Album ||
+                nowPlayingValue.Genre != _nowPlaying.Genre ||
                 nowPlayingValue.StationName != _nowPlaying.StationName;
             _nowPlaying = nowPlayingValue;
         }
