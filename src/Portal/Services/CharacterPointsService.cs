@@ -1,0 +1,13 @@
+using Portal.Core.Results;
+using Portal.Networking;
+using Portal.Protocol;
+
+namespace Portal.Services;
+
+/// <summary>Spends unspent points on stats; the server answers with the character's stats.</summary>
+public sealed class CharacterPointsService(IWebSocketConnection connection)
+{
+    public Task<Result> SendAllocationAsync(IReadOnlyList<StatAllocationEntry> allocations, CancellationToken ct = default) =>
+        GameRequest.SendAsync(connection, "character.points.allocate.request",
+            new CharacterPointsAllocationRequestPayload(allocations), ct);
+}

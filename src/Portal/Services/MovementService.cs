@@ -1,0 +1,12 @@
+using Portal.Core.Results;
+using Portal.Networking;
+using Portal.Protocol;
+
+namespace Portal.Services;
+
+/// <summary>Moves the character; the server answers with a movement outcome and the new room.</summary>
+public sealed class MovementService(IWebSocketConnection connection)
+{
+    public Task<Result> SendDirectionAsync(string direction, CancellationToken ct = default) =>
+        GameRequest.SendAsync(connection, "movement.request", new MovementRequestPayload(direction), ct);
+}
