@@ -14,6 +14,7 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
+using ConfigManager = LANDETRO.FaxMaker.Portal.UI.Other.ConfigManager;
 
 namespace LANDETRO.FaxMaker.Portal.UI.Controllers
 {

@@ -92,7 +92,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 Logger.Instance.Info("LoginUser {0}", uname);
 
                 AuthResult res = AuthenticationHelper.AuthenticateUser(uname, pwd, rememberMe);
-                if (res == AuthResult.Success)
+                if (res == AuthResult.Authenticated)
                 {
                     BundleConfig.RegisterBundles(BundleTable.Bundles, Thread.CurrentThread.CurrentUICulture);
 

@@ -19,6 +19,8 @@ using SchedulingFramework.Interfaces;
 using SchedulingFramework.ScheduleDefinition;
 using Helper = LANDETRO.FaxMaker.Portal.UI.Other.Helper;
 using SettingsHelper = LANDETRO.FaxMaker.Settings.Helper;
+using ConfigManager = LANDETRO.FaxMaker.Portal.UI.Other.ConfigManager;
+using Filter = LANDETRO.FaxMaker.Portal.UI.Models.Filter;
 
 namespace LANDETRO.FaxMaker.Portal.UI.Controllers
 {

@@ -11,6 +11,8 @@ using LANDETRO.FaxMaker.Portal.UI.Other;
 using LANDETRO.FaxMaker.Settings;
 using LANDETRO.FaxMaker.UserManagement;
 using LANDETRO.FaxMaker.Utilities;
+using ConfigManager = LANDETRO.FaxMaker.Portal.UI.Other.ConfigManager;
+using Helper = LANDETRO.FaxMaker.Portal.UI.Other.Helper;
 
 namespace LANDETRO.FaxMaker.Portal.UI.Controllers
 {

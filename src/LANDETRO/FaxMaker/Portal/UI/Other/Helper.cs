@@ -7,6 +7,7 @@ using System.Web.Mvc;
 using LANDETRO.Common.Logging;
 using LANDETRO.FaxMaker.Portal.UI.Localization;
 using LANDETRO.FaxMaker.Portal.UI.Models;
+using Filter = LANDETRO.FaxMaker.Portal.UI.Models.Filter;
 using LANDETRO.FaxMaker.Settings;
 using LANDETRO.FaxMaker.UserManagement;
 using LANDETRO.FaxMaker.Utilities.Extensions;
@@ -498,7 +499,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
                 if (user.IsInRole(FMPermissions.Monitor)) return url.Action("Index", "Monitor");
             }
 
-            return url.Action("Error", "Home", new {message = "The current user has no access to the FaxMaker portal."});
+            return url.Action("Error", "Home", new {error = "The current user has no access to the FaxMaker portal."});
         }
 
         /// <summary>

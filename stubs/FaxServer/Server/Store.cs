@@ -1,0 +1,50 @@
+// Stand-in fax server: its data, held in memory and seeded from data.json (embedded in this
+// assembly). Callers lock the store while they read or change it.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+
+namespace FaxServer
+{
+    public class Store
+    {
+        public static readonly Store Current = Load();
+
+        public List<User> Users { get; set; }
+
+        /// <summary>
+        /// Where the stand-in delivers the mails it sends, one file a mail.
+        /// </summary>
+        public static string Outbox
+        {
+            get { return Path.Combine(Path.GetTempPath(), "FaxServer", "outbox"); }
+        }
+
+        /// <summary>
+        /// The user whose name or e-mail is the login, whatever the case; null if none.
+        /// </summary>
+        public User FindUser(string login)
+        {
+            return Users.FirstOrDefault(u => string.Equals(u.Name, login, StringComparison.OrdinalIgnoreCase)
+                || string.Equals(u.Email, login, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public static void SendMail(string to, string subject, string body)
+        {
+            Directory.CreateDirectory(Outbox);
+            string file = Path.Combine(Outbox, string.Format("{0:yyyyMMddHHmmssfff}-{1}.txt", DateTime.Now, Guid.NewGuid().ToString("N")));
+            File.WriteAllText(file, string.Format("To: {0}\nSubject: {1}\n\n{2}\n", to, subject, body));
+        }
+
+        private static Store Load()
+        {
+            using (Stream stream = typeof(Store).Assembly.GetManifestResourceStream("FaxServer.data.json"))
+            using (var reader = new StreamReader(stream))
+            {
+                return JsonConvert.DeserializeObject<Store>(reader.ReadToEnd());
+            }
+        }
+    }
+}

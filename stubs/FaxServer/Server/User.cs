@@ -1,0 +1,32 @@
+// Stand-in fax server: a user as data.json gives it, with what the user changes at run time.
+using System.Collections.Generic;
+using System.Linq;
+using LANDETRO.FaxMaker.UserManagement;
+
+namespace FaxServer
+{
+    public class User
+    {
+        public string Id { get; set; }
+
+        public string Name { get; set; }
+
+        public string Password { get; set; }
+
+        public string Email { get; set; }
+
+        public string Language { get; set; }
+
+        public List<FMPermissions> Permissions { get; set; }
+
+        /// <summary>
+        /// The token of the last password reset mail, until it is used.
+        /// </summary>
+        public string PasswordToken { get; set; }
+
+        public FMIdentity ToIdentity()
+        {
+            return new FMIdentity { Guid = Id, Name = Name, Email = Email, Language = Language, Permissions = Permissions.ToList() };
+        }
+    }
+}
