@@ -229,7 +229,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 }
             }
 
-            Result result = sms.SendSMS(SessionHelper.AuthenticatedUser.FMIdentity.Email, SessionHelper.AuthenticatedUser.Password, recipients, document.Message);
+            FaxResult result = sms.SendSMS(SessionHelper.AuthenticatedUser.FMIdentity.Email, SessionHelper.AuthenticatedUser.Password, recipients, document.Message);
             return GetJson(result.Success, result);
         }
 

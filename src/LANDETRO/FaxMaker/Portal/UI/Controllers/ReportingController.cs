@@ -16,7 +16,7 @@ using LANDETRO.FaxMaker.UserManagement;
 using LANDETRO.FaxMaker.Utilities;
 using LANDETRO.FaxMaker.Utilities.Extensions;
 using SchedulingFramework.Interfaces;
-using SchedulingFramework.ScheduleDefinition;
+using FrequencyType = SchedulingFramework.ScheduleDefinition.FrequencyType;
 using Helper = LANDETRO.FaxMaker.Portal.UI.Other.Helper;
 using SettingsHelper = LANDETRO.FaxMaker.Settings.Helper;
 using ConfigManager = LANDETRO.FaxMaker.Portal.UI.Other.ConfigManager;

@@ -11,7 +11,7 @@ using Filter = LANDETRO.FaxMaker.Portal.UI.Models.Filter;
 using LANDETRO.FaxMaker.Settings;
 using LANDETRO.FaxMaker.UserManagement;
 using LANDETRO.FaxMaker.Utilities.Extensions;
-using SchedulingFramework.ScheduleDefinition;
+using FrequencyType = SchedulingFramework.ScheduleDefinition.FrequencyType;
 
 namespace LANDETRO.FaxMaker.Portal.UI.Other
 {

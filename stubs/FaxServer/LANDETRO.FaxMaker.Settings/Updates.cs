@@ -1,0 +1,30 @@
+// Stand-in for the fax server's settings library: the product-updates configuration.
+using System.Collections.Generic;
+using SchedulingFramework;
+
+namespace LANDETRO.FaxMaker.Settings
+{
+    public class UpdatesConfiguration
+    {
+        public List<UpdateDefinition> Updates { get; set; }
+
+        public bool AutoUpdates { get; set; }
+
+        public bool InstallMajorUpdates { get; set; }
+
+        public bool NewUpdatesNotifications { get; set; }
+
+        public List<string> NotificationRecipients { get; set; }
+
+        public bool NotifyAdministrators { get; set; }
+
+        public ScheduleDefinition Occurrence { get; set; }
+
+        public bool UpdatesInstalledNotifications { get; set; }
+    }
+
+    public class UpdateDefinition
+    {
+        public UpdateClassification Classification { get; set; }
+    }
+}

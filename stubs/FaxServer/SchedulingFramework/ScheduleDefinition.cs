@@ -1,0 +1,15 @@
+// Stand-in for the scheduling library: a schedule and its frequencies.
+namespace SchedulingFramework
+{
+    public class ScheduleDefinition
+    {
+        public enum FrequencyType
+        {
+            Once = 1,
+            Daily = 2,
+            Weekly = 3,
+            Monthly = 4,
+            OneTime = 5
+        }
+    }
+}
