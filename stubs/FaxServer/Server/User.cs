@@ -1,6 +1,7 @@
 // Stand-in fax server: a user as data.json gives it, with what the user changes at run time.
 using System.Collections.Generic;
 using System.Linq;
+using LANDETRO.FaxMaker.Settings;
 using LANDETRO.FaxMaker.UserManagement;
 
 namespace FaxServer
@@ -23,6 +24,11 @@ namespace FaxServer
         /// The token of the last password reset mail, until it is used.
         /// </summary>
         public string PasswordToken { get; set; }
+
+        /// <summary>
+        /// The settings the user saved; null until the first save.
+        /// </summary>
+        public UserSettings Settings { get; set; }
 
         public FMIdentity ToIdentity()
         {
