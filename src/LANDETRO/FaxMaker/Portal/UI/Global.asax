@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="LANDETRO.FaxMaker.Portal.UI.MvcApplication" Language="C#" %>
