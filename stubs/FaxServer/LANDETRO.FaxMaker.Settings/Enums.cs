@@ -68,9 +68,7 @@ namespace LANDETRO.FaxMaker.Settings
         Last3Months = 9,
         Last6Months = 10,
         Last12Months = 11,
-        SelectedDateRange = 12,
-        Custom = 13,
-        DateRange = 14
+        SelectedDateRange = 12
     }
 
     public enum FaxResolution

@@ -35,7 +35,7 @@ namespace LANDETRO.FaxMaker.Settings
                 default: throw new ArgumentOutOfRangeException("scope", scope.Type, "Unknown scope type.");
             }
 
-            return new DateRange { DateFrom = from, DateTo = today.AddDays(1).AddTicks(-1) };
+            return new DateRange { DateFrom = from, DateTo = today.AddDays(1).AddSeconds(-1) };
         }
 
         public static string GetFilename(ReportExportFormat format, string name)

@@ -25,7 +25,7 @@ namespace SchedulingFramework.Triggers
         {
             DateTime now = DateTime.UtcNow;
             DateTime next = startDate;
-            if (frequency == ScheduleDefinition.FrequencyType.Once || frequency == ScheduleDefinition.FrequencyType.OneTime)
+            if (frequency == ScheduleDefinition.FrequencyType.OneTime)
             {
                 NextRun = next > now ? next : (DateTime?)null;
                 return;

@@ -5,11 +5,10 @@ namespace SchedulingFramework
     {
         public enum FrequencyType
         {
-            Once = 1,
+            OneTime = 1,
             Daily = 2,
             Weekly = 3,
-            Monthly = 4,
-            OneTime = 5
+            Monthly = 4
         }
     }
 }

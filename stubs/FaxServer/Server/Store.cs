@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using LANDETRO.FaxMaker.DataContract;
 using Newtonsoft.Json;
 
 namespace FaxServer
@@ -13,6 +14,11 @@ namespace FaxServer
         public static readonly Store Current = Load();
 
         public List<User> Users { get; set; }
+
+        /// <summary>
+        /// The faxes and SMS the server has handled, which its reports are built from.
+        /// </summary>
+        public List<ArchiveRecord> Records { get; set; }
 
         /// <summary>
         /// Where the stand-in delivers the mails it sends, one file a mail.

@@ -306,12 +306,13 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 dateRange.DateFrom = errorModel.DateFrom;
                 dateRange.DateTo = errorModel.DateTo;
                 ReportExportFormat exportFormat = ReportExportFormat.CSV;
-                byte[] bReport = WCFClient.GetReport(ReportingStrings.ArchiveExportFileName, model.Category, exportFormat, dateRange, null);
+                string exportName = string.Format(ReportingStrings.ArchiveExportFileName, model.Category, dateRange.DateFrom.Value.ToString("yyyy-MM-dd"), dateRange.DateTo.Value.ToString("yyyy-MM-dd"));
+                byte[] bReport = WCFClient.GetReport(exportName, model.Category, exportFormat, dateRange, null);
 
                 Logger.Instance.Info("Upload file to temp folder");
                 string filename = SettingsHelper.GetFilename(exportFormat, Guid.NewGuid().ToString());
                 UploadDirectory.SaveFile(new MemoryStream(bReport), filename);
-                string downloadFilename = SettingsHelper.GetAttachmentName(exportFormat, ReportingStrings.ArchiveExportFileName);
+                string downloadFilename = SettingsHelper.GetAttachmentName(exportFormat, exportName);
                 return GetJson(true, new {displayFilename = downloadFilename, filename});
             }
             catch (Exception ex)
@@ -388,7 +389,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 model.ScopeTypeId = (int)report.Scope.Type;
                 model.ScopeDateFrom = report.Scope.Type == ScopeType.SelectedDateRange ? report.Scope.DateRange.DateFrom.Value.ToShortDateString() : string.Empty;
                 model.ScopeDateTo = report.Scope.Type == ScopeType.SelectedDateRange ? report.Scope.DateRange.DateTo.Value.ToShortDateString() : string.Empty;
-                model.GroupById = (int)report.ReportType;
+                model.GroupById = (int)Helper.GetMappedGroupBy(report.ReportType);
                 model.ExportFormatId = (int)report.ExportFormat;
                 model.ReportTypeId = (int)report.ReportType;
                 IList<ReportFilterModel> filters = new List<ReportFilterModel>();
@@ -439,7 +440,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 model.ScopeTypeId = (int)report.Scope.Type;
                 model.ScopeDateFrom = report.Scope.Type == ScopeType.SelectedDateRange ? report.Scope.DateRange.DateFrom.Value.ToShortDateString() : string.Empty;
                 model.ScopeDateTo = report.Scope.Type == ScopeType.SelectedDateRange ? report.Scope.DateRange.DateTo.Value.ToShortDateString() : string.Empty;
-                model.GroupById = (int)report.ReportType;
+                model.GroupById = (int)Helper.GetMappedGroupBy(report.ReportType);
                 model.ExportFormatId = (int)report.ExportFormat;
                 model.ReportTypeId = (int)report.ReportType;
                 IList<ReportFilterModel> filters = new List<ReportFilterModel>();

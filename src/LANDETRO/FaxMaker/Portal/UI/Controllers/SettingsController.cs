@@ -284,7 +284,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
             DateTime? dtFrom = null;
             DateTime? dtTo = null;
 
-            if (scopeType == ScopeType.DateRange)
+            if (scopeType == ScopeType.SelectedDateRange)
             {
                 //validate FROM date
                 if (model.ScopeDateFrom == null)
@@ -368,7 +368,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
             //at this stage, all entered values are all valid...
             result.Scope = new Scope();
             result.Scope.Type = scopeType;
-            if (result.Scope.Type == ScopeType.DateRange)
+            if (result.Scope.Type == ScopeType.SelectedDateRange)
             {
                 result.Scope.DateRange = new DateRange();
                 result.Scope.DateRange.DateFrom = dtFrom;

@@ -70,8 +70,8 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
                 { list.Add((int) ScopeType.Last6Months, ReportingStrings.ScopeType_Last6Months, false); }
                 if (!itemsToInclude.Any() || itemsToInclude.Contains(ScopeType.Last12Months))
                 { list.Add((int) ScopeType.Last12Months, ReportingStrings.ScopeType_Last12Months, false); }
-                if (!itemsToInclude.Any() || itemsToInclude.Contains(ScopeType.Custom))
-                { list.Add((int) ScopeType.Custom, ReportingStrings.ScopeType_Custom, false); }
+                if (!itemsToInclude.Any() || itemsToInclude.Contains(ScopeType.SelectedDateRange))
+                { list.Add((int) ScopeType.SelectedDateRange, ReportingStrings.ScopeType_Custom, false); }
 
                 // Runs after all items are added, so the selected value can match any of them. All
                 // items are added with Selected false so that only this call decides the
@@ -89,8 +89,8 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
         }
 
         /// <summary>
-        /// Picks the groupings each report family supports. Fax status adds Line and detailed fax
-        /// line adds Status on top of All, Day, Week and User. Any other report type gets an empty
+        /// Picks the groupings each report family supports. Fax status adds Status and detailed fax
+        /// line adds Line on top of All, Day, Week and User. Any other report type gets an empty
         /// list, not the "None" fallback.
         /// </summary>
         public static IEnumerable<SelectListItem> GetGroupByItems(ReportType reportType, string selectedValue)
@@ -101,10 +101,10 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
             { return GetGroupByItems(selectedValue, new[] {GroupBy.All, GroupBy.Day, GroupBy.Week, GroupBy.User}); }
 
             if (reportType.IsFaxStatus())
-            { return GetGroupByItems(selectedValue, new[] {GroupBy.All, GroupBy.Day, GroupBy.Week, GroupBy.User, GroupBy.Line}); }
+            { return GetGroupByItems(selectedValue, new[] {GroupBy.All, GroupBy.Day, GroupBy.Week, GroupBy.User, GroupBy.Status}); }
 
             if (reportType.IsDetailedFaxLine())
-            { return GetGroupByItems(selectedValue, new[] {GroupBy.All, GroupBy.Day, GroupBy.Week, GroupBy.User, GroupBy.Status}); }
+            { return GetGroupByItems(selectedValue, new[] {GroupBy.All, GroupBy.Day, GroupBy.Week, GroupBy.User, GroupBy.Line}); }
 
             return Enumerable.Empty<SelectListItem>();
         }
@@ -223,8 +223,8 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
             {
                 var list = new DropDownList();
 
-                if (!itemsToInclude.Any() || itemsToInclude.Contains(FrequencyType.Once))
-                { list.Add((int) FrequencyType.Once, ReportingStrings.lblScheduleOnce, false); }
+                if (!itemsToInclude.Any() || itemsToInclude.Contains(FrequencyType.OneTime))
+                { list.Add((int) FrequencyType.OneTime, ReportingStrings.lblScheduleOnce, false); }
                 if (!itemsToInclude.Any() || itemsToInclude.Contains(FrequencyType.Daily))
                 { list.Add((int) FrequencyType.Daily, ReportingStrings.lblScheduleDaily, false); }
                 if (!itemsToInclude.Any() || itemsToInclude.Contains(FrequencyType.Weekly))
@@ -374,10 +374,10 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
                 useCoverpage = (ud.UseCoverpage != false);
 
                 scopeType = ud.ReportsScope.Type;
-                // Dates are kept only for a Custom scope. Every other scope leaves both strings
+                // Dates are kept only for a selected date range. Every other scope leaves both strings
                 // empty, and the view then relies on the scope type alone.
-                scopeDateFrom = ud.ReportsScope.Type == ScopeType.Custom ? ud.ReportsScope.DateRange.DateFrom.Value.ToShortDateString() : string.Empty;
-                scopeDateTo = ud.ReportsScope.Type == ScopeType.Custom ? ud.ReportsScope.DateRange.DateTo.Value.ToShortDateString() : string.Empty;
+                scopeDateFrom = ud.ReportsScope.Type == ScopeType.SelectedDateRange ? ud.ReportsScope.DateRange.DateFrom.Value.ToShortDateString() : string.Empty;
+                scopeDateTo = ud.ReportsScope.Type == ScopeType.SelectedDateRange ? ud.ReportsScope.DateRange.DateTo.Value.ToShortDateString() : string.Empty;
                 groupBy = ud.ReportsGroupBy;
                 format = ud.ReportsExport;
                 pollingSeconds = ud.MonitorPollingInSeconds;
