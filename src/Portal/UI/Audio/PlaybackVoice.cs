@@ -110,17 +110,17 @@ public sealed class PlaybackVoice : IDisposable
 
     /// <summary>
     /// Fades from the current volume to <paramref name="targetVolume"/> over
-    /// <paramref name="fadeSeconds"/>. If <paramref name="stopWhenComplete"/>
+    /// <paramref name="fadeSeconds"/>. If <paramref name="stopOnComplete"/>
     /// is true and the target reaches zero, playback stops at the end of the
     /// fade.
     /// </summary>
-    public void FadeTo(double targetVolume, double fadeSeconds, bool stopWhenComplete = false)
+    public void FadeTo(double targetVolume, double fadeSeconds, bool stopOnComplete = false)
     {
         lock (_gate)
         {
             if (_disposed) return;
             _targetVolume = Math.Clamp(targetVolume, 0.0, 1.0);
-            _stopWhenFadeComplete = stopWhenComplete;
+            _stopWhenFadeComplete = stopOnComplete;
 
             // Zero or negative duration applies the target at once and may stop immediately, with
             // no timer tick.

@@ -698,7 +698,7 @@ public sealed class RadioPlayerService : IDisposable
         {
             if (!_engineInitialized)
             {
-                Core.Initialize(null);
+                LibVLCSharp.Shared.Core.Initialize(null);
                 _engineInitialized = true;
             }
         }
