@@ -1,3 +1,4 @@
+using Portal.Protocol;
 using Portal.UI.Radio;
 
 namespace Portal.UI.Tests;
@@ -28,10 +29,39 @@ public class RadioTests
         var loaded = Assert.Single(reloaded.CustomStations);
         Assert.Equal((station.Id, "Night FM"), (loaded.Id, loaded.Name));
         Assert.Equal(1.0, reloaded.Volume);
+        Assert.True(reloaded.IsFavorite(loaded));
         Assert.Contains(station.Id, File.ReadAllText(Path.Combine(TestHome.PortalFolder, "radio_favorites.json")));
 
         reloaded.RemoveCustomStation(loaded);
         using var emptied = new RadioPlayerService();
         Assert.Empty(emptied.CustomStations);
+    }
+
+    [Fact]
+    public void ServerCatalogueAndPreferencesDriveStationsAndFavouritesAreSavedBack()
+    {
+        var vm = new MainViewModel();
+        var saved = new List<RadioPreferencesSetRequestPayload>();
+        vm.Radio.SavePreferences = saved.Add;
+        using var radio = new RadioPlayerService { Server = vm.Radio };
+
+        vm.Radio.ApplyPreferences(new RadioPreferencesPayload(["jazz"], [new RadioStationRecord("mine", "My FM", "http://example.test/mine", null)]));
+        Assert.False(vm.Radio.HasServerCatalogue);
+        vm.Radio.ApplyCatalogue(new RadioCataloguePayload("1", [
+            new RadioStationRecord("jazz", "Jazz", "http://example.test/jazz", "Jazz"),
+            new RadioStationRecord("rock", "Rock", "http://example.test/rock", "Rock")]));
+
+        Assert.Equal(new[] { "jazz", "rock", "mine" }, radio.AllStations.Select(s => s.Id));
+        Assert.Equal("jazz", Assert.Single(radio.Favorites).Id);
+        Assert.True(Assert.Single(radio.CustomStations).IsCustom);
+
+        radio.AddFavorite(radio.AllStations[1]);
+        var payload = Assert.Single(saved);
+        Assert.Equal(new[] { "jazz", "rock" }, payload.FavoriteStationIds.Order());
+        Assert.Equal("http://example.test/mine", Assert.Single(payload.CustomStations).StreamUrl);
+
+        vm.Radio.ApplyPreferences(new RadioPreferencesPayload(["rock"], []));
+        Assert.Equal("rock", Assert.Single(radio.Favorites).Id);
+        Assert.Empty(radio.CustomStations);
     }
 }

@@ -16,9 +16,10 @@ internal static class TestHome
     [ModuleInitializer]
     internal static void Initialize()
     {
-        Directory.CreateDirectory(Root);
+        // LocalApplicationData is XDG_DATA_HOME, and only when that folder exists.
+        var data = Directory.CreateDirectory(Path.Combine(Root, "data")).FullName;
         Environment.SetEnvironmentVariable("HOME", Root);
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Root, "data"));
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
     }
 
     /// <summary>The folder the client saves into (LocalApplicationData/Portal).</summary>

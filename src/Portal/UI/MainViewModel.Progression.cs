@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Portal.Protocol;
@@ -436,4 +437,179 @@ public sealed class SpellbookItem : INotifyPropertyChanged
     public event PropertyChangedEventHandler? PropertyChanged;
     private void OnPropertyChanged([CallerMemberName] string? propertyName = null) =>
         PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+}
+
+/// <summary>
+/// The owner of the progression rows: the Combat Actions slots, the memorised spells, the skill
+/// lists built from the skills snapshot, and the level-up stat allocation.
+/// </summary>
+public sealed partial class MainViewModel
+{
+    /// <summary>One slot per placeholder name.</summary>
+    public const int CombatSlotCount = 18;
+    /// <summary>F1 to F5.</summary>
+    public const int MemorizedSpellCount = 5;
+
+    public ObservableCollection<CombatSlot> CombatSlots { get; }
+    public ObservableCollection<MemorizedSpellSlot> MemorizedSpells { get; }
+    /// <summary>The skills that can go into a Combat Actions slot (passives cannot).</summary>
+    public ObservableCollection<ArsenalItem> Arsenal { get; } = new();
+    public ObservableCollection<SpellbookItem> Spellbook { get; } = new();
+    public ObservableCollection<SpellbookCategoryItem> SpellbookCategories { get; } = new();
+    public ObservableCollection<StatAllocationRowViewModel> StatAllocationRows { get; } = new();
+
+    /// <summary>The character's unspent points less those already pending in the rows.</summary>
+    public int AvailableStatPoints => Character.UnspentPoints - StatAllocationRows.Sum(r => r.Pending);
+
+    public bool IsSkillSlotted(string skillId) => CombatSlots.Any(s => s.SlottedSkill?.SkillId == skillId);
+
+    /// <summary>The F-key the skill is memorised under, or empty.</summary>
+    public string MemorizedKeyLabelFor(string skillId) =>
+        MemorizedSpells.FirstOrDefault(s => s.Skill?.SkillId == skillId)?.KeyLabel ?? string.Empty;
+
+    /// <summary>
+    /// Rebuilds the skill lists and the category chips. A slotted or memorised skill takes its new
+    /// record; one the character no longer knows leaves its slot.
+    /// </summary>
+    public void ReplaceSkills(IReadOnlyList<SkillRecord>? skills)
+    {
+        var known = new Dictionary<string, SkillRecord>();
+        foreach (var skill in skills ?? [])
+            known.TryAdd(skill.SkillId, skill);
+
+        foreach (var slot in CombatSlots.Where(s => s.SlottedSkill is not null))
+        {
+            if (known.TryGetValue(slot.SlottedSkill!.SkillId, out var current) && !current.IsPassive) slot.SetSkill(current);
+            else slot.Clear();
+        }
+        foreach (var slot in MemorizedSpells.Where(s => s.Skill is not null))
+        {
+            if (known.TryGetValue(slot.Skill!.SkillId, out var current)) slot.SetSkill(current);
+            else slot.Clear();
+        }
+
+        Arsenal.Clear();
+        Spellbook.Clear();
+        foreach (var skill in known.Values)
+        {
+            if (!skill.IsPassive)
+                Arsenal.Add(new ArsenalItem(skill, IsSkillSlotted(skill.SkillId)));
+            Spellbook.Add(new SpellbookItem(this, skill));
+        }
+
+        SpellbookCategories.Clear();
+        SpellbookCategories.Add(new SpellbookCategoryItem("all", "All", Spellbook.Count));
+        SpellbookCategories.Add(new SpellbookCategoryItem("spells", "Spells", Spellbook.Count(i => i.IsSpell)));
+        SpellbookCategories.Add(new SpellbookCategoryItem("abilities", "Abilities", Spellbook.Count(i => !i.IsSpell)));
+        foreach (var bucket in Spellbook.Where(i => !i.IsSpell && !string.IsNullOrWhiteSpace(i.Skill.Category))
+                     .GroupBy(i => i.Skill.Category!, System.StringComparer.OrdinalIgnoreCase))
+            SpellbookCategories.Add(new SpellbookCategoryItem("cat:" + bucket.Key, SpellbookCategoryItem.DisplayLabel(bucket.Key), bucket.Count()));
+    }
+
+    /// <summary>
+    /// Removes a slotted skill from its slots, or puts it into the first empty slot. False for a
+    /// passive skill or when every slot is taken.
+    /// </summary>
+    public bool ToggleCombatSlot(SkillRecord skill)
+    {
+        if (skill.IsPassive) return false;
+        if (IsSkillSlotted(skill.SkillId))
+        {
+            foreach (var slot in CombatSlots.Where(s => s.SlottedSkill?.SkillId == skill.SkillId))
+                slot.Clear();
+        }
+        else
+        {
+            var empty = CombatSlots.FirstOrDefault(s => s.IsEmpty);
+            if (empty is null) return false;
+            empty.SetSkill(skill);
+        }
+
+        RefreshSkillAvailability();
+        return true;
+    }
+
+    /// <summary>
+    /// Memorises a spell under the first free F-key. False for an ability, a spell already
+    /// memorised, or when all five keys are taken.
+    /// </summary>
+    public bool MemorizeSpell(SkillRecord skill)
+    {
+        if (!SpellAbilityArtwork.IsSpellCategory(skill.Category) || MemorizedKeyLabelFor(skill.SkillId).Length > 0) return false;
+        var free = MemorizedSpells.FirstOrDefault(s => !s.HasSkill);
+        if (free is null) return false;
+        free.SetSkill(skill);
+        RefreshSkillAvailability();
+        return true;
+    }
+
+    public void ForgetSpell(MemorizedSpellSlot slot)
+    {
+        slot.Clear();
+        RefreshSkillAvailability();
+    }
+
+    public void IncrementStat(StatAllocationRowViewModel row)
+    {
+        if (!row.CanIncrement) return;
+        row.Pending++;
+        UpdateStatAllocationGates();
+    }
+
+    public void DecrementStat(StatAllocationRowViewModel row)
+    {
+        if (!row.CanDecrement) return;
+        row.Pending--;
+        UpdateStatAllocationGates();
+    }
+
+    /// <summary>What PortalBootstrap.SendCharacterPointAllocationAsync sends for the pending points.</summary>
+    public IReadOnlyList<StatAllocationEntry> PendingStatAllocations() =>
+        StatAllocationRows.Where(r => r.Pending > 0).Select(r => new StatAllocationEntry(r.StatId, r.Pending)).ToList();
+
+    private void RefreshSkillAvailability()
+    {
+        foreach (var item in Arsenal)
+            item.IsSlotted = IsSkillSlotted(item.SkillId);
+        foreach (var item in Spellbook)
+            item.RefreshAvailability();
+    }
+
+    /// <summary>
+    /// Follows the character's stats: the shared stat models take the new values, a row whose value
+    /// changed drops its pending points (they were committed), and all pending points are dropped
+    /// when they no longer fit the unspent points.
+    /// </summary>
+    private void SyncStatAllocation()
+    {
+        var rows = StatAllocationRows.ToDictionary(r => r.StatId);
+        StatAllocationRows.Clear();
+        foreach (var record in Character.Stats)
+        {
+            if (!rows.TryGetValue(record.StatId, out var row))
+                row = new StatAllocationRowViewModel(new AllocatableStatViewModel(record.StatId, record.Name));
+            else if (row.Value != record.Value)
+                row.Pending = 0;
+            row.Stat.Value = record.Value;
+            row.Stat.Cap = record.Cap;
+            StatAllocationRows.Add(row);
+        }
+
+        if (AvailableStatPoints < 0)
+        {
+            foreach (var row in StatAllocationRows)
+                row.Pending = 0;
+        }
+
+        UpdateStatAllocationGates();
+    }
+
+    /// <summary>A row can take one more point while points are left and its result is under the cap.</summary>
+    private void UpdateStatAllocationGates()
+    {
+        var left = AvailableStatPoints;
+        foreach (var row in StatAllocationRows)
+            row.CanIncrement = left > 0 && row.Resulting < row.Cap;
+        OnPropertyChanged(nameof(AvailableStatPoints));
+    }
 }
