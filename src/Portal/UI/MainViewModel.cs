@@ -31,6 +31,8 @@ public sealed partial class MainViewModel : ObservableState
 
     public MainViewModel()
     {
+        // The terminal keeps as many lines as the settings ask for.
+        Chat.ScrollbackLimit = PortalSettings.Current.TerminalScrollbackLimit;
         Character.PropertyChanged += (_, e) =>
         {
             if (e.PropertyName is nameof(CharacterState.Stats) or nameof(CharacterState.UnspentPoints))
