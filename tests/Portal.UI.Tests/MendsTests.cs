@@ -1,0 +1,43 @@
+using System.Reflection;
+using Portal.UI.Radio;
+
+namespace Portal.UI.Tests;
+
+/// <summary>
+/// The issue-11 mends whose code runs without WPF; the others touch WPF types and are checked by
+/// reading the code.
+/// </summary>
+public class MendsTests
+{
+    [Fact]
+    public void FavouriteCustomStationIsStillAFavouriteAfterRestart()
+    {
+        using (var radio = new RadioPlayerService())
+        {
+            Assert.True(radio.TryAddCustomStation("Mend FM", "http://example.test/mend", out _));
+            radio.AddFavorite(radio.CustomStations.Single(s => s.Name == "Mend FM"));
+        }
+
+        using var restarted = new RadioPlayerService();
+        var station = restarted.CustomStations.Single(s => s.Name == "Mend FM");
+        Assert.True(restarted.IsFavorite(station));
+        Assert.Contains(station, restarted.Favorites);
+        restarted.RemoveCustomStation(station);
+    }
+
+    [Fact]
+    public void AccountAndCharacterKeysIgnoreCaseAfterLoading()
+    {
+        var settings = PortalSettings.Current;
+        settings.SetTerminalColor("Bob", "roomTitle", "#010203");
+        settings.CombatQuickBarByCharacter["Hero"] = new List<string> { "slash" };
+        settings.LastCharacterByAccount["Bob"] = "Hero";
+        settings.Save();
+
+        var loaded = (PortalSettings)typeof(PortalSettings)
+            .GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, null)!;
+        Assert.Equal("#010203", loaded.GetTerminalColor("bob", "roomTitle"));
+        Assert.Equal("slash", Assert.Single(loaded.CombatQuickBarByCharacter["HERO"]));
+        Assert.Equal("Hero", loaded.LastCharacterByAccount["bob"]);
+    }
+}
