@@ -62,8 +62,21 @@ internal static partial class Server
             await Locked(async () => text = await TitleAsync(client, rest));
             return text;
         };
+        Commands["party"] = async (client, rest) =>
+        {
+            var text = string.Empty;
+            await Locked(() => Task.FromResult(text = PartyListText(client.Character!, rest)));
+            return text;
+        };
         SessionStarted.Add(client => Locked(() => PushSessionAsync(client)));
     }
+
+    /// <summary>The "party list" command: the roster as text, which the client keeps as its party roster.</summary>
+    private static string PartyListText(Character character, string rest) =>
+        !rest.Equals("list", StringComparison.OrdinalIgnoreCase) ? "|rUse: party list|n"
+        : character.Party is not { } party ? "You are not in a party."
+        : "|wYour party:|n " + string.Join(", ", party.Members.Select(m =>
+            $"{m.Name}{(m == party.Leader ? " (leader)" : string.Empty)} Lv {m.Level}"));
 
     private static async Task Locked(Func<Task> work)
     {

@@ -1,0 +1,168 @@
+using Portal.Protocol;
+using Portal.Services;
+using Portal.State;
+
+namespace Portal.Tests;
+
+/// <summary>Each game request family against the stand-in, its answer landing where the client keeps it.</summary>
+[Collection(GameServerCollection.Name)]
+public sealed class GameEventTests(GameServerFixture server)
+{
+    [Fact]
+    public async Task MoveGivesItsOutcomeAndTheNewRoom()
+    {
+        await using var alice = await GameClient.LogInAsync(server, "alice", "wonderland");
+        var here = await alice.WaitForAsync<LocationContextPayload>("onLocationContext");
+        var (direction, exit) = here.Exits!.First(e => e.Value.Door is null or "open");
+        alice.Forget();
+
+        await new MovementService(alice.Connection).SendDirectionAsync(direction);
+
+        Assert.StartsWith("You go " + direction, await alice.WaitForAsync<string>("onMovementOutcome"));
+        Assert.Equal(exit.ToRoomId, (await alice.WaitForAsync<LocationContextPayload>("onLocationContext")).RoomId);
+        await alice.WaitForAsync<IReadOnlyList<RoomEntityRecord>>("onRoomEntitiesSnapshot", e => e.Any(x => x.Name == "Alys"));
+    }
+
+    [Fact]
+    public async Task AttackGivesCombatOutputAndResultAndUpdatesTheTarget()
+    {
+        await using var carol = await GameClient.LogInAsync(server, "carol", "cardinal");
+        var movement = new MovementService(carol.Connection);
+        await movement.SendDirectionAsync("south");
+        await new ServiceInteractionService(carol.Connection).DoorActionAsync("south", "open");
+        await movement.SendDirectionAsync("south");
+        await carol.WaitForAsync<LocationContextPayload>("onLocationContext", l => l.RoomId == "field");
+
+        await new CombatService(carol.Connection).SendAttackAsync("wolf");
+
+        var (result, targetName) = await carol.WaitForAsync<(CombatResultPayload, string)>("onCombatResult");
+        await GameClient.WaitUntilAsync(() => carol.Character.InCombat);
+        Assert.True(result.Valid);
+        Assert.Equal("a grey wolf", targetName);
+        Assert.Equal((true, 20, 30, false), (carol.Target.HasTarget, carol.Target.Hp, carol.Target.MaxHp, carol.Target.IsDead));
+        Assert.Contains(carol.Chat.Messages, m => m.Channel == ChatChannel.Combat && m.Text.Contains("You hit a grey wolf for 10 damage."));
+        Assert.Equal(96, carol.Character.Hp);
+    }
+
+    [Fact]
+    public async Task EquipAndDropComeBackAsInventoryEquipmentAndGroundSnapshots()
+    {
+        await using var dave = await GameClient.LogInAsync(server, "dave", "diver");
+        dave.Forget();
+
+        await new EquipmentService(dave.Connection).SendEquipAsync("sword");
+        var equipped = await dave.WaitForAsync<IReadOnlyList<EquippedItemRecord>>("onEquipmentSnapshot");
+        var inventory = await dave.WaitForAsync<InventorySnapshotPayload>("onInventorySnapshot");
+        dave.Forget();
+        await new ItemService(dave.Connection).SendDropAsync("bread", 1);
+        var ground = await dave.WaitForAsync<RoomItemsSnapshotPayload>("onRoomItemsSnapshot");
+        var afterDrop = await dave.WaitForAsync<InventorySnapshotPayload>("onInventorySnapshot");
+
+        Assert.Contains(new EquippedItemRecord("weapon", "sword", "a short sword"), equipped);
+        Assert.DoesNotContain(inventory.Items!, i => i.ItemId == "sword");
+        Assert.Contains(new GroundItemRecord("bread", "a loaf of bread", 1), ground.Items!);
+        Assert.Equal(1, afterDrop.Items!.Single(i => i.ItemId == "bread").Quantity);
+    }
+
+    [Fact]
+    public async Task PartyInviteJoinChatAndLeaveReachBothPartyStates()
+    {
+        await using var alice = await GameClient.LogInAsync(server, "alice", "wonderland");
+        await using var bob = await GameClient.LogInAsync(server, "bob", "builder");
+
+        await new PartyService(alice.Connection).InviteAsync("Borin");
+        await GameClient.WaitUntilAsync(() => bob.Party.PendingInvitationId is not null);
+        Assert.Equal("Alys", bob.Party.PendingInviterName);
+        await new PartyService(bob.Connection).RespondToInviteAsync(bob.Party.PendingInvitationId!, accept: true);
+        await GameClient.WaitUntilAsync(() => alice.Party.StatusMembers.Count == 2 && alice.Party.Roster.Count == 2);
+        Assert.Equal("Alys", alice.Party.LeaderName);
+        Assert.Contains(alice.Party.StatusMembers, m => m.CharacterName == "Borin" && !m.IsLeader && m.Online);
+        Assert.True(bob.Party.InParty);
+
+        await new PartyService(bob.Connection).SendChatAsync("hello");
+        await GameClient.WaitUntilAsync(() => alice.Chat.Messages.Any(m => m.Channel == ChatChannel.Party && m.Text.EndsWith("Borin: hello")));
+        Assert.Contains(bob.Chat.Messages, m => m.IsCommandEcho && m.Text == "> party hello");
+
+        await new PartyService(bob.Connection).LeaveAsync();
+        await GameClient.WaitUntilAsync(() => !alice.Party.InParty && !bob.Party.InParty);
+        Assert.Empty(alice.Party.StatusMembers);
+    }
+
+    [Fact]
+    public async Task QuestAcceptLandsInTheServiceSinkAndAnUnearnedCompleteIsRefused()
+    {
+        await using var alice = await GameClient.LogInAsync(server, "alice", "wonderland");
+        var quests = new QuestService(alice.Connection);
+
+        await quests.SendAcceptAsync("wolf-hunt");
+        await quests.SendCompleteAsync("wolf-hunt");
+        await GameClient.WaitUntilAsync(() => alice.Services.Received.OfType<ServiceResultPayload>().Count() == 2);
+
+        var snapshot = alice.Services.Received.OfType<QuestSnapshotPayload>().Single();
+        Assert.Equal("active", snapshot.Quests!.Single(q => q.QuestId == "wolf-hunt").Status);
+        Assert.Equal(
+            [new("quest.accept", true, "Quest accepted: Wolf Hunt."), new("quest.complete", false, "You have not slain a grey wolf yet.")],
+            alice.Services.Received.OfType<ServiceResultPayload>());
+    }
+
+    [Fact]
+    public async Task ShopSnapshotAndPurchaseReachTheSinkAndTheInventory()
+    {
+        await using var erin = await GameClient.LogInAsync(server, "erin", "emerald");
+        await new MovementService(erin.Connection).SendDirectionAsync("north");
+        var shop = new ServiceInteractionService(erin.Connection);
+
+        await shop.RequestShopAsync(null);
+        await shop.BuyAsync("stall", "bread", 2);
+
+        var inventory = await erin.WaitForAsync<InventorySnapshotPayload>("onInventorySnapshot", i => i.Currency == 46);
+        Assert.Equal(4, inventory.Items!.Single(i => i.ItemId == "bread").Quantity);
+        var snapshot = erin.Services.Received.OfType<ShopSnapshotPayload>().Single();
+        Assert.Contains(new ShopItemRecord("bread", "a loaf of bread", 2), snapshot.Items!);
+        Assert.Contains(new ServiceResultPayload("shop.buy", true, "You buy a loaf of bread (x2) for 4 gold."), erin.Services.Received);
+    }
+
+    [Fact]
+    public async Task MapPagesAndARouteLandInTheMapState()
+    {
+        await using var bob = await GameClient.LogInAsync(server, "bob", "builder");
+        var map = new MapService(bob.Connection);
+
+        await map.RequestSnapshotAsync(null, null, 0, 3);
+        await map.RequestSnapshotAsync(null, null, 3, 3);
+        await bob.SendAsync("map.route.request", new MapRouteRequestPayload("field", "market"));
+
+        await GameClient.WaitUntilAsync(() => bob.Map.RouteSteps.Count > 0);
+        Assert.Equal(["north", "north", "north"], bob.Map.RouteSteps);
+        Assert.Equal(("town", 5, 5), (bob.Map.AreaId, bob.Map.TotalRooms, bob.Map.Rooms.Count));
+    }
+
+    [Fact]
+    public async Task ChatEchoesASentCommandOnceAndKeepsARosterSyncsOutput()
+    {
+        await using var alice = await GameClient.LogInAsync(server, "alice", "wonderland");
+
+        // As PortalBootstrap.SendPartyRosterRequestAsync tracks it.
+        var sent = await new CommandService(alice.Connection).SendCommandAsync("party list");
+        alice.Chat.TrackSent(sent.Value, "party list", ChatCommandPurpose.UserCommand);
+        alice.Chat.TrackSent(sent.Value, "party list", ChatCommandPurpose.PartyRosterSync);
+
+        await GameClient.WaitUntilAsync(() => alice.Chat.HasPartyRoster);
+        Assert.Single(alice.Chat.Messages, m => m.IsCommandEcho && m.Text == "> party list");
+        Assert.Contains(alice.Chat.Messages, m => !m.IsCommandEcho && m.Text == alice.Chat.PartyRosterText);
+    }
+
+    [Fact]
+    public async Task ProtocolErrorAndDisconnectReasonReachTheirCallbacks()
+    {
+        await using var dave = await GameClient.LogInAsync(server, "dave", "diver");
+
+        await dave.SendAsync("no.such.request", new EmptyRequestPayload());
+        var error = await dave.WaitForAsync<ProtocolErrorPayload>("onProtocolError");
+        await new CommandService(dave.Connection).SendCommandAsync("quit");
+        var reason = await dave.WaitForAsync<string>("onDisconnectReasonChanged");
+
+        Assert.Equal("UNKNOWN_MESSAGE_TYPE", error.Code);
+        Assert.Equal("Disconnected: The server closed the connection: quit", reason);
+    }
+}
