@@ -45,9 +45,6 @@ public sealed record MapSnapshotPayload(string? AreaId, int Offset, int Total, I
 /// <summary>Steps are the directions to walk from one room to the other.</summary>
 public sealed record MapRoutePayload(string FromRoomId, string ToRoomId, bool Found, IReadOnlyList<string>? Steps, string? Message);
 
-/// <summary>Why the server is about to close the connection.</summary>
-public sealed record DisconnectNoticePayload(string Reason);
-
 public sealed record ProtocolErrorPayload(string Code, string? Message);
 
 public sealed record TargetRecord(string TargetId, string Name, int Level, int Hp, int MaxHp);

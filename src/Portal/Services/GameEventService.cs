@@ -17,7 +17,6 @@ public sealed class GameEventService
     private readonly Action<ProtocolErrorPayload> _onProtocolError;
     private CancellationTokenSource? _loopCts;
     private Task _loop = Task.CompletedTask;
-    private bool _disconnectNoticed;
 
     public GameEventService(
         IWebSocketConnection connection,
@@ -74,11 +73,6 @@ public sealed class GameEventService
             ["quest.snapshot"] = On<QuestSnapshotPayload>(p => dispatcher(() => serviceSink.ApplyQuests(p))),
             ["who.list"] = On<WhoListPayload>(p => dispatcher(() => serviceSink.ApplyWho(p))),
             ["service.result"] = On<ServiceResultPayload>(p => dispatcher(() => serviceSink.ApplyServiceResult(p))),
-            ["disconnect.notice"] = On<DisconnectNoticePayload>(p =>
-            {
-                _disconnectNoticed = true;
-                onDisconnectReasonChanged(p.Reason);
-            }),
             ["command.response"] = On<CommandResponsePayload>(
                 (p, envelope) => onCommandResponse(envelope.CorrelationId ?? string.Empty, p.Status)),
             // The payload's own id is the one that counts; the envelope's stands in when it has none.
@@ -126,7 +120,6 @@ public sealed class GameEventService
     {
         _loopCts?.Cancel();
         _loopCts = CancellationTokenSource.CreateLinkedTokenSource(ct);
-        _disconnectNoticed = false;
         var token = _loopCts.Token;
         _loop = Task.Run(() => ReceiveLoopAsync(token), CancellationToken.None);
     }
@@ -157,11 +150,7 @@ public sealed class GameEventService
                     continue;
                 }
 
-                // A drop the server announced has already given its reason.
-                if (!_disconnectNoticed)
-                {
-                    _onDisconnectReasonChanged("Disconnected: " + error.Message);
-                }
+                _onDisconnectReasonChanged("Disconnected: " + error.Message);
                 return;
             }
         }
