@@ -23,15 +23,11 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
                 return AuthResult.InvalidCredentials;
             }
 
-            DateTime now = DateTime.Now;
-            var ticket = new FormsAuthenticationTicket(1, uname, now, now.AddMinutes(FormsAuthentication.Timeout.TotalMinutes), rememberMe, pwd, FormsAuthentication.FormsCookiePath);
-            var cookie = new HttpCookie(FormsAuthentication.FormsCookieName, FormsAuthentication.Encrypt(ticket));
+            HttpCookie cookie = FormsAuthentication.GetAuthCookie(uname, rememberMe);
+            FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(cookie.Value);
+            ticket = new FormsAuthenticationTicket(ticket.Version, ticket.Name, ticket.IssueDate, ticket.Expiration, ticket.IsPersistent, pwd, ticket.CookiePath);
+            cookie.Value = FormsAuthentication.Encrypt(ticket);
             cookie.HttpOnly = true;
-            cookie.Path = FormsAuthentication.FormsCookiePath;
-            if (rememberMe)
-            {
-                cookie.Expires = ticket.Expiration;
-            }
             HttpContext.Current.Response.Cookies.Add(cookie);
 
             return AuthResult.Authenticated;
