@@ -164,7 +164,7 @@ public class ReportingTests(PortalFixture portal)
         ("ReportTypeId", reportType.ToString()), ("GroupById", groupBy.ToString()), ("ExportFormatId", format.ToString()), .. more
     ];
 
-    private static FormUrlEncodedContent Form((string, string)[] fields) =>
+    private static FormUrlEncodedContent Form(params (string, string)[] fields) =>
         new(fields.GroupBy(f => f.Item1).Select(g => new KeyValuePair<string, string>(g.Key, g.Last().Item2)));
 
     private static async Task<JsonElement> PostAsync(HttpClient client, string action, params (string, string)[] fields)
