@@ -496,7 +496,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
             {
                 if (user.IsAnyRole(FMPermissions.ClientUsage, FMPermissions.ClientDetails)) return url.Action("Index", "Client");
                 if (user.IsAnyRole(FMPermissions.Archive, FMPermissions.Scheduling)) return url.Action("Index", "Reporting");
-                if (user.IsInRole(FMPermissions.Monitor)) return url.Action("Index", "Monitor");
+                if (user.IsInRole(FMPermissions.Monitor)) return url.Action("Lines", "Monitor");
             }
 
             return url.Action("Error", "Home", new {error = "The current user has no access to the FaxMaker portal."});
