@@ -1,6 +1,8 @@
 // Stand-in fax server: user management over the users of the store.
 using System;
 using System.Linq;
+using System.ServiceModel;
+using System.Web;
 using LANDETRO.FaxMaker.UserManagement;
 using LANDETRO.FaxMaker.WCF.User.ServiceObjects;
 
@@ -31,7 +33,11 @@ namespace FaxServer
             lock (Store.Current)
             {
                 User user = Store.Current.FindUser(username);
-                if (user == null || user.Password != oldPassword || !IsComplexEnough(newPassword))
+                if (user == null || user.Password != oldPassword)
+                {
+                    throw new FaultException("The user name or the old password is wrong.");
+                }
+                if (!IsComplexEnough(newPassword))
                 {
                     return false;
                 }
@@ -53,7 +59,9 @@ namespace FaxServer
                     return false;
                 }
                 user.PasswordToken = Guid.NewGuid().ToString("N");
-                Store.SendMail(user.Email, "Password reset", string.Format("Set a new password for {0} with the token {1} (Home/SetPassword/{1}/{0}).", user.Name, user.PasswordToken));
+                // The stand-in runs inside the portal: the link leads to the portal that asked.
+                var link = new Uri(HttpContext.Current.Request.Url, VirtualPathUtility.ToAbsolute(string.Format("~/Home/SetPassword/{0}/{1}", user.PasswordToken, Uri.EscapeDataString(user.Name))));
+                Store.SendMail(user.Email, "Password reset", string.Format("Set a new password for {0} at {1}", user.Name, link));
                 return true;
             }
         }
