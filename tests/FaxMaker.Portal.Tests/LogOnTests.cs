@@ -41,7 +41,7 @@ public class LogOnTests(PortalFixture portal)
 
     [Theory]
     [InlineData("rita", "rita1234", "/Reporting")]
-    [InlineData("mona@faxserver.test", "mona1234", "/Monitor/Index")]
+    [InlineData("mona@faxserver.test", "mona1234", "/Monitor")]
     [InlineData("nina", "nina1234", "/Home/Error?error=The%20current%20user%20has%20no%20access%20to%20the%20FaxMaker%20portal.")]
     public async Task UserLandsOnThePageTheirPermissionsOpen(string user, string password, string expected)
     {
