@@ -276,7 +276,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
 
         public JsonResult SaveRecipient(AddressBookContactModel contact)
         {
-            if (string.IsNullOrEmpty(contact.FullName))
+            if (string.IsNullOrWhiteSpace(contact.FullName))
             {
                 return GetJson(false, "ContactIdentification");
             }
@@ -442,7 +442,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                     byte[] document = UploadDirectory.ReadFile(file);
                     if (document != null)
                     {
-                        documents.Add(new FileData() { Filename = file + ClientPrinterController.Extension, Data = document });
+                        documents.Add(new FileData() { Filename = file, Data = document });
                         preUploadDocuments = file;
                     }
                 }
