@@ -21,6 +21,21 @@ namespace FaxServer
         public List<ArchiveRecord> Records { get; set; }
 
         /// <summary>
+        /// The shared address book, the same for every user.
+        /// </summary>
+        public List<SharedContact> SharedContacts { get; } = new List<SharedContact>();
+
+        /// <summary>
+        /// The outgoing fax queue: the faxes users sent, oldest first.
+        /// </summary>
+        public List<QueuedFax> Queue { get; } = new List<QueuedFax>();
+
+        /// <summary>
+        /// The SMS messages users sent, oldest first.
+        /// </summary>
+        public List<SentSms> SmsLog { get; } = new List<SentSms>();
+
+        /// <summary>
         /// Where the stand-in delivers the mails it sends, one file a mail.
         /// </summary>
         public static string Outbox

@@ -1,6 +1,7 @@
 // Stand-in fax server: a user as data.json gives it, with what the user changes at run time.
 using System.Collections.Generic;
 using System.Linq;
+using LANDETRO.FaxMaker.AddressBook;
 using LANDETRO.FaxMaker.Settings;
 using LANDETRO.FaxMaker.UserManagement;
 
@@ -29,6 +30,18 @@ namespace FaxServer
         /// The settings the user saved; null until the first save.
         /// </summary>
         public UserSettings Settings { get; set; }
+
+        /// <summary>
+        /// The user's personal address book.
+        /// </summary>
+        public List<Contact> Contacts { get; set; } = new List<Contact>();
+
+        /// <summary>
+        /// Whether the user has a mailbox on the mail server, whose contacts are ExchangeContacts.
+        /// </summary>
+        public bool Exchange { get; set; }
+
+        public List<Contact> ExchangeContacts { get; set; } = new List<Contact>();
 
         public FMIdentity ToIdentity()
         {
