@@ -38,7 +38,7 @@ public class ClientTests(PortalFixture portal)
 
     [Theory]
     [InlineData("Ann <+1 555 0100>, 555-0101", "Hello", true, 0)]
-    [InlineData("Ann <call me>", "Hello", false, 3)]
+    [InlineData("Ann <555 CALL ME>", "Hello", false, 3)]
     [InlineData("555-0101", "", false, 5)]
     public async Task SmsIsSentOrRefused(string to, string message, bool success, int errorCode)
     {
@@ -103,8 +103,8 @@ public class ClientTests(PortalFixture portal)
         using HttpClient fred = await portal.SignedOnClientAsync("fred", "fred1234");
         using HttpClient anna = await portal.SignedOnClientAsync("anna", "anna1234");
 
-        Assert.True((await GetJsonAsync(fred, "Client/UserHasExchange")).GetProperty("data").GetBoolean());
-        Assert.False((await GetJsonAsync(anna, "Client/UserHasExchange")).GetProperty("data").GetBoolean());
+        Assert.True((await GetJsonAsync(fred, "Client/UserHasExchange")).GetProperty("success").GetBoolean());
+        Assert.False((await GetJsonAsync(anna, "Client/UserHasExchange")).GetProperty("success").GetBoolean());
         var hugo = FindContact(await GetContactsAsync(fred), "Hugo")!.Value;
         Assert.Equal("+44 20 7946 0101", hugo.GetProperty("FaxNumber").GetString());
         Assert.Null(FindContact(await GetContactsAsync(anna), "Hugo"));

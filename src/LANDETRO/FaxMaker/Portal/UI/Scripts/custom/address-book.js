@@ -116,7 +116,7 @@ var addressBook = (function ()
 
     fetch(url + 'UserHasExchange', { credentials: 'same-origin' })
         .then(function (response) { return response.json(); })
-        .then(function (answer) { return load(answer.data === true); });
+        .then(function (answer) { return load(answer.success); });
 
     return {
         // The checked contacts as "Name <number>", for the To field.
