@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LANDETRO.FaxMaker.DataContract;
+using LANDETRO.FaxMaker.FMDataContract;
 using Newtonsoft.Json;
 
 namespace FaxServer
@@ -52,6 +53,32 @@ namespace FaxServer
                 || string.Equals(u.Email, login, StringComparison.OrdinalIgnoreCase));
         }
 
+        /// <summary>
+        /// The fax lines, with what each is doing.
+        /// </summary>
+        public List<FaxLine> Lines { get; set; }
+
+        public List<SmsDevice> SmsDevices { get; set; }
+
+        /// <summary>
+        /// The server's event log, oldest first: the server writes an entry for each thing it does.
+        /// </summary>
+        public List<EventLogEntry> EventLog { get; } = new List<EventLogEntry>();
+
+        /// <summary>
+        /// Identifies the lines, queue and devices as they are now: the index of the last event,
+        /// as each change writes one.
+        /// </summary>
+        public string SyncIdentifier
+        {
+            get { return EventLog.Count.ToString(); }
+        }
+
+        public void WriteEvent(string format, params object[] args)
+        {
+            EventLog.Add(new EventLogEntry { Index = EventLog.Count + 1, Source = "LANDETRO.FaxMaker", Time = DateTime.Now, Message = string.Format(format, args) });
+        }
+
         public static void SendMail(string to, string subject, string body)
         {
             Directory.CreateDirectory(Outbox);
@@ -64,7 +91,9 @@ namespace FaxServer
             using (Stream stream = typeof(Store).Assembly.GetManifestResourceStream("FaxServer.data.json"))
             using (var reader = new StreamReader(stream))
             {
-                return JsonConvert.DeserializeObject<Store>(reader.ReadToEnd());
+                Store store = JsonConvert.DeserializeObject<Store>(reader.ReadToEnd());
+                store.WriteEvent("The fax service started.");
+                return store;
             }
         }
     }
