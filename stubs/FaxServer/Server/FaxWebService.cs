@@ -63,6 +63,7 @@ namespace FaxServer
                     BillingCode = billingCode,
                     Time = DateTime.Now
                 });
+                Store.Current.WriteEvent("{0} queued a fax to {1}.", user.Name, string.Join(", ", recipients.Select(r => r.FaxNumber)));
                 return new FaxResult { Success = true };
             }
         }
