@@ -49,6 +49,22 @@ public class ReportingTests(PortalFixture portal)
     }
 
     [Fact]
+    public async Task ReportHoldsTheFaxesAndSmsSentFromThePortal()
+    {
+        using HttpClient client = await portal.SignedOnClientAsync("admin", "admin123");
+        using HttpResponseMessage sms = await client.PostAsync("Client/SendSms", Form(("To", "+1 555 0142"), ("Message", "Report me")));
+        using var fax = new MultipartFormDataContent { { new StringContent("[{\"FaxNumber\":\"+1 555 0143\"}]"), "To" }, { new StringContent("true"), "UseCoverPage" }, { new StringContent("Report me"), "Subject" } };
+        using HttpResponseMessage faxSent = await client.PostAsync("Client/SendFax", fax);
+        Assert.Contains("\"success\":true", await faxSent.Content.ReadAsStringAsync());
+
+        string smsReport = await DownloadAsync(client, await PostAsync(client, "GenerateReport", [.. Report("SMS", 17, 1, 3), ("ScopeTypeId", "1")]));
+        string faxReport = await DownloadAsync(client, await PostAsync(client, "GenerateReport", [.. Report("Faxes", 1, 1, 3), ("ScopeTypeId", "1")]));
+
+        Assert.Contains("Success,admin@faxserver.test,+1 555 0142", smsReport);
+        Assert.Contains("Outbound,Success,admin@faxserver.test,0,+1 555 0143", faxReport);
+    }
+
+    [Fact]
     public async Task ArchiveIsExportedAsCsvOfItsRange()
     {
         using HttpClient client = await portal.SignedOnClientAsync("rita", "rita1234");

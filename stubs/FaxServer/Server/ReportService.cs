@@ -114,14 +114,27 @@ namespace FaxServer
         }
 
         /// <summary>
-        /// The seeded records and those of the faxes and SMS the server has handled since.
+        /// The seeded records and, one a recipient, the faxes in the queue and the SMS in the log.
         /// </summary>
         private static IEnumerable<ArchiveRecord> Records()
         {
-            lock (Store.Current)
+            Store store = Store.Current;
+            lock (store)
             {
-                return Store.Current.Records.ToList();
+                return store.Records
+                    .Concat(store.Queue.SelectMany(fax => fax.Recipients.Select(number => Sent(store, fax.User, fax.Time, number, false, fax.BillingCode))))
+                    .Concat(store.SmsLog.SelectMany(sms => sms.Recipients.Select(number => Sent(store, sms.User, sms.Time, number, true, null))))
+                    .ToList();
             }
+        }
+
+        /// <summary>
+        /// A fax or SMS that a user sent through the portal and the server accepted.
+        /// </summary>
+        private static ArchiveRecord Sent(Store store, string userName, DateTime time, string number, bool sms, string billingCode)
+        {
+            User user = store.FindUser(userName);
+            return new ArchiveRecord { Date = time, IsSms = sms, User = user == null ? userName : user.Email, Direction = DirectionType.Outbound, Status = StatusCodeFax.Success, BillingCode = billingCode, Number = number };
         }
 
         private static bool Matches(ArchiveRecord record, FilterType type, string value)
