@@ -17,7 +17,7 @@
     function answer(done) {
         return function (result) {
             if (result.success) {
-                status.textContent = 'OK';
+                status.textContent = done ? '' : 'OK';
                 if (done) {
                     done(result.data);
                 }
