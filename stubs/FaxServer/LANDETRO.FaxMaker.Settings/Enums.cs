@@ -112,6 +112,7 @@ namespace LANDETRO.FaxMaker.Settings
 
     public enum UpdateClassification
     {
-        MajorUpgrade = 1
+        MajorUpgrade = 1,
+        Update = 2
     }
 }

@@ -1,4 +1,5 @@
 // Stand-in for the fax server's settings library: the product-updates configuration.
+using System;
 using System.Collections.Generic;
 using SchedulingFramework;
 
@@ -25,6 +26,12 @@ namespace LANDETRO.FaxMaker.Settings
 
     public class UpdateDefinition
     {
+        public string Name { get; set; }
+
         public UpdateClassification Classification { get; set; }
+
+        public DateTime ReleaseDate { get; set; }
+
+        public string Description { get; set; }
     }
 }

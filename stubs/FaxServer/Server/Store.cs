@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using LANDETRO.FaxMaker.DataContract;
 using LANDETRO.FaxMaker.FMDataContract;
+using LANDETRO.FaxMaker.Settings;
 using Newtonsoft.Json;
 
 namespace FaxServer
@@ -35,6 +36,11 @@ namespace FaxServer
         /// The SMS messages users sent, oldest first.
         /// </summary>
         public List<SentSms> SmsLog { get; } = new List<SentSms>();
+
+        /// <summary>
+        /// The product-updates options and the updates available to install.
+        /// </summary>
+        public UpdatesConfiguration UpdatesConfiguration { get; set; }
 
         /// <summary>
         /// Where the stand-in delivers the mails it sends, one file a mail.

@@ -1,0 +1,120 @@
+using System.Net;
+using System.Text.Json;
+
+namespace FaxMaker.Portal.Tests;
+
+/// <summary>
+/// The settings pages (Controllers/SettingsController.cs) over HTTP, as their forms and scripts use them.
+/// </summary>
+[Collection("Portal")]
+public class SettingsTests(PortalFixture portal)
+{
+    [Theory]
+    [InlineData("admin", "admin123", null, "/Settings/Client")]
+    [InlineData("admin", "admin123", "Reporting", "/Settings/Reports")]
+    [InlineData("rita", "rita1234", null, "/Settings/Reports")]
+    public async Task IndexSendsToClientOrReportSettings(string user, string password, string? referrer, string expected)
+    {
+        using HttpClient client = await portal.SignedOnClientAsync(user, password);
+        using var request = new HttpRequestMessage(HttpMethod.Get, "Settings");
+        if (referrer != null)
+        {
+            request.Headers.Referrer = new Uri(portal.BaseAddress, referrer);
+        }
+
+        using HttpResponseMessage response = await client.SendAsync(request);
+
+        Assert.Equal(HttpStatusCode.Found, response.StatusCode);
+        Assert.Equal(expected, response.Headers.Location!.OriginalString);
+    }
+
+    [Fact]
+    public async Task ClientDefaultsComeBackOnTheSendFaxPage()
+    {
+        using HttpClient client = await portal.SignedOnClientAsync("admin", "admin123");
+
+        var answer = await PostAsync(client, "Settings/SaveClientSettings", ("Signature", "Kind regards, the admin"),
+            ("Coverpage", "Business"), ("ResolutionId", "2"), ("BillingCode", "ACME-7"));
+
+        Assert.True(answer.GetProperty("success").GetBoolean(), answer.ToString());
+        string settings = await client.GetStringAsync("Settings/Client");
+        Assert.Contains("<option value=\"2\" selected=\"selected\">", settings);
+        Assert.DoesNotContain("name=\"UseCoverpage\" value=\"true\" checked", settings);
+        string sendFax = await client.GetStringAsync("Client");
+        Assert.Contains(">Kind regards, the admin</textarea>", sendFax);
+        Assert.Contains("value=\"Business\"", sendFax);
+        Assert.Contains("value=\"ACME-7\"", sendFax);
+    }
+
+    [Fact]
+    public async Task MonitorRefreshIsSaved()
+    {
+        using HttpClient client = await portal.SignedOnClientAsync("nina", "nina1234");
+
+        var answer = await PostAsync(client, "Settings/SaveMonitorSettings", ("MonitorPollingInSeconds", "15"));
+
+        Assert.True(answer.GetProperty("success").GetBoolean(), answer.ToString());
+        Assert.Contains("name=\"MonitorPollingInSeconds\" value=\"15\"", await client.GetStringAsync("Settings/Monitor"));
+    }
+
+    [Fact]
+    public async Task ReportDefaultsAreWhatTheReportsPagesStartWith()
+    {
+        using HttpClient client = await portal.SignedOnClientAsync("rita", "rita1234");
+
+        var answer = await PostAsync(client, "Settings/SaveReportSettings", ("ScopeTypeId", "12"),
+            ("ScopeDateFrom", "2025-03-15"), ("ScopeDateTo", "2025-04-20"), ("GroupById", "3"), ("ExportFormatId", "2"));
+
+        Assert.True(answer.GetProperty("success").GetBoolean(), answer.ToString());
+        string settings = await client.GetStringAsync("Settings/Reports");
+        Assert.Contains("<option value=\"12\" selected=\"selected\">", settings);
+        Assert.Contains("<option value=\"3\" selected=\"selected\">", settings);
+        Assert.Contains("<option value=\"2\" selected=\"selected\">", settings);
+        Assert.Contains("name=\"ScopeDateFrom\" value=\"03/15/2025\"", settings);
+        Assert.Contains("name=\"ScopeDateTo\" value=\"04/20/2025\"", settings);
+    }
+
+    [Fact]
+    public async Task UpdatesAreListedTheirOptionsSavedAndInstalled()
+    {
+        using HttpClient client = await portal.SignedOnClientAsync("admin", "admin123");
+        Assert.Contains("Web API Service, next major version", await client.GetStringAsync("Settings/Updates"));
+
+        var saved = await PostAsync(client, "Settings/SaveUpdateSettings", ("AutoUpdates", "true"), ("Occurrence.Frequency", "4"),
+            ("Occurrence.StartDate", "2026-02-01 04:30"), ("UpdatesInstalledNotifications", "true"),
+            ("NotificationRecipients", "ops@faxserver.test"), ("NotificationRecipients", "it@faxserver.test"));
+        var installed = JsonDocument.Parse(await client.GetStringAsync("Settings/InstallAvailableUpdates")).RootElement;
+
+        Assert.True(saved.GetProperty("success").GetBoolean(), saved.ToString());
+        Assert.True(installed.GetProperty("success").GetBoolean(), installed.ToString());
+        var settings = JsonDocument.Parse(await client.GetStringAsync("Settings/GetUpdateSettingsJson")).RootElement.GetProperty("data");
+        Assert.True(settings.GetProperty("AutoUpdates").GetBoolean());
+        Assert.Equal(4, settings.GetProperty("Occurrence").GetProperty("Frequency").GetInt32());
+        Assert.Equal(["ops@faxserver.test", "it@faxserver.test"], settings.GetProperty("NotificationRecipients").EnumerateArray().Select(r => r.GetString()));
+        Assert.Empty(settings.GetProperty("Updates").EnumerateArray());
+        Assert.DoesNotContain("Web API Service, next major version", await client.GetStringAsync("Settings/Updates"));
+    }
+
+    [Theory]
+    [InlineData("Settings/SaveClientSettings", "ResolutionId=0", "The Resolution value is required and must be a valid value.")]
+    [InlineData("Settings/SaveMonitorSettings", "MonitorPollingInSeconds=ten", "Value shoud be a number greater than zero")]
+    [InlineData("Settings/SaveReportSettings", "ScopeTypeId=12&ScopeDateFrom=2025-04-20&ScopeDateTo=2025-03-15&GroupById=1&ExportFormatId=1", "is not a valid Date range.")]
+    [InlineData("Settings/SaveUpdateSettings", "NotificationRecipients=not-an-address", null)]
+    public async Task SavesRefuseWhatTheCodeRefuses(string action, string form, string? message)
+    {
+        using HttpClient client = await portal.SignedOnClientAsync("admin", "admin123");
+
+        using HttpResponseMessage response = await client.PostAsync(action, new StringContent(form, null, "application/x-www-form-urlencoded"));
+        var answer = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+
+        Assert.False(answer.GetProperty("success").GetBoolean());
+        Assert.Equal(message, answer.TryGetProperty("data", out JsonElement data) ? data.GetString() : null);
+    }
+
+    private static async Task<JsonElement> PostAsync(HttpClient client, string action, params (string Name, string Value)[] fields)
+    {
+        using var form = new FormUrlEncodedContent(fields.Select(f => KeyValuePair.Create(f.Name, f.Value)));
+        using HttpResponseMessage response = await client.PostAsync(action, form);
+        return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
+    }
+}
