@@ -492,6 +492,8 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
             HttpRequest request = new HttpRequest(null, path, query);
             HttpResponse response = new HttpResponse(new StringWriter());
             HttpContext context = new HttpContext(request, response);
+            // Under Mono a request made here has the file path "/", which routing reads: give it the path.
+            context.RewritePath(request.Path);
 
             // Get the RouteData from the path
             RouteData rd = RouteTable.Routes.GetRouteData(new HttpContextWrapper(context));
