@@ -58,9 +58,9 @@ public class SettingsTests(PortalFixture portal)
     }
 
     [Fact]
-    public async Task ReportDefaultsAreWhatTheReportsPagesStartWith()
+    public async Task ReportDefaultsAreSaved()
     {
-        using HttpClient client = await portal.SignedOnClientAsync("rita", "rita1234");
+        using HttpClient client = await portal.SignedOnClientAsync("nina", "nina1234");
 
         var answer = await PostAsync(client, "Settings/SaveReportSettings", ("ScopeTypeId", "12"),
             ("ScopeDateFrom", "2025-03-15"), ("ScopeDateTo", "2025-04-20"), ("GroupById", "3"), ("ExportFormatId", "2"));
