@@ -2,9 +2,55 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using Portal.State;
 
 namespace Portal.UI;
+
+/// <summary>
+/// Edits a working copy of the settings through <see cref="SettingsViewModel"/>: Save persists it,
+/// Cancel drops it, and Restore defaults loads the factory values into it.
+/// </summary>
+public partial class SettingsWindow : Window
+{
+    private readonly SettingsViewModel _viewModel = new();
+
+    public SettingsWindow()
+    {
+        InitializeComponent();
+        // WPF binds properties, not the fields of the value tuples the presets are listed as.
+        PresetBox.ItemsSource = _viewModel.Presets
+            .Select(preset => new KeyValuePair<string, string>(preset.Key, preset.DisplayName))
+            .ToList();
+        DataContext = _viewModel;
+    }
+
+    private void PresetBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        if (PresetBox.SelectedValue is string key && key != _viewModel.SelectedPreset)
+        {
+            _viewModel.ApplyPreset(key);
+            // Custom has no colours to apply, so the box shows the preset that the colours match.
+            PresetBox.SetCurrentValue(Selector.SelectedValueProperty, _viewModel.SelectedPreset);
+        }
+    }
+
+    private void SaveButton_Click(object sender, RoutedEventArgs e)
+    {
+        DialogResult = _viewModel.Save();
+    }
+
+    private void CancelButton_Click(object sender, RoutedEventArgs e)
+    {
+        _viewModel.Cancel();
+        Close();
+    }
+
+    private void RestoreDefaultsButton_Click(object sender, RoutedEventArgs e)
+    {
+        _viewModel.RestoreDefaults();
+    }
+}
 
 /// <summary>
 /// One editable colour row per terminal colour category. It starts at the category default, and the
