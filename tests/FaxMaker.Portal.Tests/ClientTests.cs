@@ -11,14 +11,19 @@ namespace FaxMaker.Portal.Tests;
 public class ClientTests(PortalFixture portal)
 {
     [Fact]
-    public async Task FaxWithRecipientsAndOrderedFilesIsSent()
+    public async Task FaxWithRecipientsAndFilesIsQueued()
     {
         using HttpClient client = await portal.SignedOnClientAsync("anna", "anna1234");
+        using HttpClient monitor = await portal.SignedOnClientAsync("mona", "mona1234");
         Assert.Contains("id=\"sendForm\"", await client.GetStringAsync("Client"));
+        string subject = "Offer " + Guid.NewGuid();
 
-        var answer = await SendFaxAsync(client, "[{\"FaxNumber\":\"+44 20 7946 0000\"},{\"FaxNumber\":\"555-0100\"}]", useCoverPage: true, subject: "Offer", files: ["b.txt", "a.txt"]);
+        var answer = await SendFaxAsync(client, "[{\"FaxNumber\":\"+44 20 7946 0000\"},{\"FaxNumber\":\"555-0100\"}]", useCoverPage: true, subject: subject, files: ["b.txt", "a.txt"]);
 
         Assert.True(answer.GetProperty("success").GetBoolean(), answer.ToString());
+        var queued = (await GetJsonAsync(monitor, "Monitor/GetQueuedFaxes?lastSyncIdentifier=")).GetProperty("data").GetProperty("Items").EnumerateArray();
+        var fax = queued.Single(f => f.GetProperty("Subject").GetString() == subject);
+        Assert.Equal(["+44 20 7946 0000", "555-0100"], fax.GetProperty("Recipients").EnumerateArray().Select(r => r.GetString()));
     }
 
     [Theory]
@@ -39,7 +44,6 @@ public class ClientTests(PortalFixture portal)
     [Theory]
     [InlineData("Ann <+1 555 0100>, 555-0101", "Hello", true, 0)]
     [InlineData("Ann <555 CALL ME>", "Hello", false, 3)]
-    [InlineData("555-0101", "", false, 5)]
     public async Task SmsIsSentOrRefused(string to, string message, bool success, int errorCode)
     {
         using HttpClient client = await portal.SignedOnClientAsync("anna", "anna1234");

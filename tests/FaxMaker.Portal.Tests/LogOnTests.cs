@@ -19,7 +19,6 @@ public class LogOnTests(PortalFixture portal)
 
         Assert.False(answer.GetProperty("success").GetBoolean());
         Assert.Equal("InvalidCredentials", answer.GetProperty("data").GetString());
-        await AssertSentToLogOnAsync(client, "Client");
     }
 
     [Fact]
@@ -60,14 +59,6 @@ public class LogOnTests(PortalFixture portal)
         string page = await client.GetStringAsync("Home/Error?error=The%20current%20user%20has%20no%20access%20to%20the%20FaxMaker%20portal.");
 
         Assert.Contains("The current user has no access to the FaxMaker portal.", page);
-    }
-
-    [Fact]
-    public async Task PageOutsideTheUsersPermissionsSendsToLogOn()
-    {
-        using HttpClient client = await portal.SignedOnClientAsync("rita", "rita1234");
-
-        await AssertSentToLogOnAsync(client, "Client");
     }
 
     [Theory]

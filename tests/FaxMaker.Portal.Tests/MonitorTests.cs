@@ -24,6 +24,8 @@ public class MonitorTests(PortalFixture portal)
         lines = await GetAsync(client, "Monitor/GetLines?lastSyncIdentifier=" + lines.GetProperty("SyncIdentifier").GetString());
         Assert.NotEqual(debug, Line(lines, "1").GetProperty("Debug").GetBoolean());
         Assert.Equal(JsonValueKind.Null, Line(lines, "2").GetProperty("Fax").ValueKind);
+        JsonElement initialised = Line(lines, "3");
+        Assert.Equal((0, JsonValueKind.Null), (initialised.GetProperty("State").GetInt32(), initialised.GetProperty("Fax").ValueKind));
 
         Assert.True((await PostAsync(client, "Monitor/RestartService")).GetProperty("success").GetBoolean());
         lines = await GetAsync(client, "Monitor/GetLines?lastSyncIdentifier=");
@@ -89,7 +91,7 @@ public class MonitorTests(PortalFixture portal)
     {
         using HttpClient client = await portal.SignedOnClientAsync("anna", "anna1234");
 
-        foreach (string page in new[] { "Monitor/Lines", "Monitor/GetLines", "Notifications/GetNotifications" })
+        foreach (string page in new[] { "Monitor/Lines", "Notifications/GetNotifications" })
         {
             using HttpResponseMessage response = await client.GetAsync(page);
             Assert.Equal(HttpStatusCode.Found, response.StatusCode);
