@@ -124,7 +124,7 @@ internal static partial class Server
         await Send(client, null, "titles.snapshot", TitlesOf(character));
         await Send(client, null, "reputation.snapshot",
             new ReputationSnapshotPayload(World.Factions.Select(f => ReputationOf(character, f)).ToList()));
-        await Send(client, null, "weather.snapshot", World.Weather);
+        await Send(client, null, "weather.snapshot", WeatherOf(character.RoomId));
         await Send(client, null, "radio.catalogue", World.Radio);
         await Send(client, null, "radio.preferences", character.RadioPreferences);
     }
@@ -177,6 +177,16 @@ internal static partial class Server
         await Send(client, request, "room.items", GroundItems(exit.To));
         await RoomEntitiesChangedAsync(exit.To, client, request);
         await RoomEntitiesChangedAsync(room.Id, client, request);
+        await WeatherChangedAsync(client, room.Id);
+    }
+
+    /// <summary>Pushes the weather of the character's room when it is not that of the room it left.</summary>
+    private static async Task WeatherChangedAsync(Client client, string leftRoomId)
+    {
+        if (WeatherOf(client.Character!.RoomId) is var weather && weather != WeatherOf(leftRoomId))
+        {
+            await Send(client, null, "weather.changed", new WeatherChangedPayload(weather.Condition, weather.Description));
+        }
     }
 
     private static TargetRecord Target(Creature creature) =>
@@ -370,11 +380,13 @@ internal static partial class Server
             return;
         }
         (character.Hp, character.Mana, character.Stamina) = (character.MaxHp, character.MaxMana, character.MaxStamina);
+        var left = character.RoomId;
         character.RoomId = World.StartRoom;
         await Send(client, request, "movement.outcome",
             new MovementOutcomePayload(true, string.Empty, $"You wake up in {Rooms[World.StartRoom].Name}.", World.StartRoom));
         await SendRoomAsync(client, request);
         await Send(client, request, "command.prompt", character.Prompt());
+        await WeatherChangedAsync(client, left);
     }
 
     private static Task ItemResult(Client client, MessageEnvelope request, bool valid, string text) =>

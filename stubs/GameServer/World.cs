@@ -10,7 +10,8 @@ internal sealed record ExitData(string To, string? Door);
 
 internal sealed record RoomData(
     string Id, string Name, string Area, int X, int Y, int Z, string Description,
-    Dictionary<string, ExitData> Exits, Dictionary<string, int>? Items, List<string>? Creatures, string? Shop, bool Bank);
+    Dictionary<string, ExitData> Exits, Dictionary<string, int>? Items, List<string>? Creatures, string? Shop, bool Bank,
+    WeatherSnapshotPayload? Weather);
 
 internal sealed record ItemData(string Id, string Name, int Price, string? Slot, int Heal, string Description);
 
@@ -129,6 +130,9 @@ internal static partial class Server
         return new LocationContextPayload(room.Id, room.Name, room.Description, room.Area,
             room.Exits.ToDictionary(e => e.Key, e => new RoomExitRecord(e.Value.To, DoorState(room.Id, e.Value))));
     }
+
+    /// <summary>A room's own weather, or the world's.</summary>
+    private static WeatherSnapshotPayload WeatherOf(string roomId) => Rooms[roomId].Weather ?? World.Weather;
 
     private static RoomEntitiesSnapshotPayload Entities(string roomId) => new(roomId,
         CreaturesIn(roomId).Select(c => new RoomEntityRecord(c.Data.Id, c.Data.Name, c.Data.Kind, c.Data.Hostile, c.Data.Level))

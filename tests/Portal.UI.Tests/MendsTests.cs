@@ -1,30 +1,13 @@
 using System.Reflection;
-using Portal.UI.Radio;
 
 namespace Portal.UI.Tests;
 
 /// <summary>
-/// The issue-11 mends whose code runs without WPF; the others touch WPF types and are checked by
-/// reading the code.
+/// The issue-11 mends whose code runs without WPF (RadioTests covers the radio's load order); the
+/// others touch WPF types and are checked by reading the code.
 /// </summary>
 public class MendsTests
 {
-    [Fact]
-    public void FavouriteCustomStationIsStillAFavouriteAfterRestart()
-    {
-        using (var radio = new RadioPlayerService())
-        {
-            Assert.True(radio.TryAddCustomStation("Mend FM", "http://example.test/mend", out _));
-            radio.AddFavorite(radio.CustomStations.Single(s => s.Name == "Mend FM"));
-        }
-
-        using var restarted = new RadioPlayerService();
-        var station = restarted.CustomStations.Single(s => s.Name == "Mend FM");
-        Assert.True(restarted.IsFavorite(station));
-        Assert.Contains(station, restarted.Favorites);
-        restarted.RemoveCustomStation(station);
-    }
-
     [Fact]
     public void AccountAndCharacterKeysIgnoreCaseAfterLoading()
     {

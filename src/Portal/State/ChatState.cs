@@ -53,7 +53,6 @@ public sealed class ChatState : ObservableState
     private readonly Queue<string> _sentOrder = new();
     private int _scrollbackLimit = 200;
     private string _partyRosterText = string.Empty;
-    private string _promptText = string.Empty;
 
     /// <summary>The lines the terminal shows, oldest first.</summary>
     public ObservableCollection<ChatMessage> Messages { get; } = new();
@@ -88,9 +87,6 @@ public sealed class ChatState : ObservableState
             }
         }
     }
-
-    /// <summary>The last prompt's vitals, e.g. "HP 90/100 · MP 20/40 · ST 50/50 · combat".</summary>
-    public string PromptText { get => _promptText; private set => Set(ref _promptText, value); }
 
     /// <summary>
     /// Tracking the same id again keeps its text and echo state and takes the new purpose, so a
@@ -166,14 +162,9 @@ public sealed class ChatState : ObservableState
         }
     }
 
-    /// <summary>Shows the vitals the last prompt carries.</summary>
+    /// <summary>The terminal shows no prompt line; the prompt's vitals are CharacterState's.</summary>
     public void ApplyCommandPrompt(CommandPromptPayload prompt)
     {
-        lock (_gate)
-        {
-            var text = $"HP {prompt.Hp}/{prompt.MaxHp} · MP {prompt.Mana}/{prompt.MaxMana} · ST {prompt.Stamina}/{prompt.MaxStamina}";
-            PromptText = prompt.InCombat ? text + " · combat" : text;
-        }
     }
 
     public void ApplyCombatOutput(CombatOutputPayload combat)

@@ -7,9 +7,10 @@ namespace Portal.UI;
 
 /// <summary>
 /// The main window's model: the session readouts, the state objects the event service feeds, and
-/// the room, inventory, equipment, weather, titles and reputation snapshots. It holds no WPF type;
-/// PortalBootstrap calls it on the UI thread. The skill, slot and stat-allocation part is in
-/// MainViewModel.Progression.cs.
+/// the room, inventory, equipment, weather, titles and reputation snapshots. It holds no WPF type.
+/// PortalBootstrap calls most of it on the UI thread, but its ground-items, titles, reputation,
+/// location, weather and item-result callbacks call it from the event service's receive loop. The
+/// skill, slot and stat-allocation part is in MainViewModel.Progression.cs.
 /// </summary>
 public sealed partial class MainViewModel : ObservableState
 {
