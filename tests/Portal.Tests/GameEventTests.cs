@@ -147,6 +147,7 @@ public sealed class GameEventTests(GameServerFixture server)
         alice.Chat.TrackSent(sent.Value, "party list", ChatCommandPurpose.PartyRosterSync);
 
         await GameClient.WaitUntilAsync(() => alice.Chat.HasPartyRoster);
+        await GameClient.WaitUntilAsync(() => alice.Chat.Messages.Any(m => m.Channel == ChatChannel.System && m.Text.EndsWith("st>")));
         Assert.Single(alice.Chat.Messages, m => m.IsCommandEcho && m.Text == "> party list");
         Assert.Contains(alice.Chat.Messages, m => !m.IsCommandEcho && m.Text == alice.Chat.PartyRosterText);
     }

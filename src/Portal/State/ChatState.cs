@@ -162,9 +162,22 @@ public sealed class ChatState : ObservableState
         }
     }
 
-    /// <summary>The terminal shows no prompt line; the prompt's vitals are CharacterState's.</summary>
+    /// <summary>Once the server is ready for the next command, shows the prompt's vitals as a line.</summary>
     public void ApplyCommandPrompt(CommandPromptPayload prompt)
     {
+        if (!prompt.CommandReady)
+        {
+            return;
+        }
+
+        lock (_gate)
+        {
+            Append(new ChatMessage
+            {
+                Text = $"<{prompt.Hp}/{prompt.MaxHp}hp {prompt.Mana}/{prompt.MaxMana}m {prompt.Stamina}/{prompt.MaxStamina}st>",
+                Channel = ChatChannel.System,
+            });
+        }
     }
 
     public void ApplyCombatOutput(CombatOutputPayload combat)
