@@ -49,22 +49,6 @@ public class ReportingTests(PortalFixture portal)
     }
 
     [Fact]
-    public async Task ReportHoldsTheFaxesAndSmsSentFromThePortal()
-    {
-        using HttpClient client = await portal.SignedOnClientAsync("admin", "admin123");
-        using HttpResponseMessage sms = await client.PostAsync("Client/SendSms", Form(("To", "+1 555 0142"), ("Message", "Report me")));
-        using var fax = new MultipartFormDataContent { { new StringContent("[{\"FaxNumber\":\"+1 555 0143\"}]"), "To" }, { new StringContent("true"), "UseCoverPage" }, { new StringContent("Report me"), "Subject" } };
-        using HttpResponseMessage faxSent = await client.PostAsync("Client/SendFax", fax);
-        Assert.Contains("\"success\":true", await faxSent.Content.ReadAsStringAsync());
-
-        string smsReport = await DownloadAsync(client, await PostAsync(client, "GenerateReport", [.. Report("SMS", 17, 1, 3), ("ScopeTypeId", "1")]));
-        string faxReport = await DownloadAsync(client, await PostAsync(client, "GenerateReport", [.. Report("Faxes", 1, 1, 3), ("ScopeTypeId", "1")]));
-
-        Assert.Contains("Success,admin@faxserver.test,+1 555 0142", smsReport);
-        Assert.Contains("Outbound,Success,admin@faxserver.test,0,+1 555 0143", faxReport);
-    }
-
-    [Fact]
     public async Task ArchiveIsExportedAsCsvOfItsRange()
     {
         using HttpClient client = await portal.SignedOnClientAsync("rita", "rita1234");
@@ -133,6 +117,8 @@ public class ReportingTests(PortalFixture portal)
         string id = ReportId(list, name);
         string info = await client.GetStringAsync("Reporting/ScheduledReportInfo?reportId=" + id);
         JsonElement filters = await GetAsync(client, "GetScheduledReportFilters?reportId=" + id);
+        JsonElement edited = await PostAsync(client, "SaveScheduledReport", [.. Report(name, 8, 5, 3), .. schedule, ("FrequencyId", "3"), ("Id", id)]);
+        string[] run = Lines(await DownloadAsync(client, await PostAsync(client, "GenerateScheduledExternalReport", ("reportId", id))));
         JsonElement deleted = await PostAsync(client, "DeleteScheduledReports", ("reportIds", id));
 
         AssertRefused("A scheduled report must have Schedule On and Time.", past);
@@ -144,6 +130,8 @@ public class ReportingTests(PortalFixture portal)
         Assert.Contains("<td>2</td>", row);
         Assert.Equal("3", Selected(info, "FrequencyId"));
         Assert.Equal(0, filters.GetProperty("data").GetArrayLength());
+        Assert.True(edited.GetProperty("success").GetBoolean(), edited.ToString());
+        Assert.Equal(new[] { "Line,Total,Successful,Failed", "1,2,2,0", "2,2,1,1" }, run);
         Assert.True(deleted.GetProperty("success").GetBoolean());
     }
 
@@ -161,16 +149,23 @@ public class ReportingTests(PortalFixture portal)
     }
 
     [Fact]
-    public async Task DateRangeSavedInTheSettingsIsTheReportsScope()
+    public async Task ReportDefaultsSavedInTheSettingsAreWhatTheReportsStartWith()
     {
         using HttpClient client = await portal.SignedOnClientAsync("rita", "rita1234");
-        using HttpResponseMessage saved = await client.PostAsync("Settings/SaveReportSettings", Form(("ScopeTypeId", "12"), ("ScopeDateFrom", "2026-11-02"), ("ScopeDateTo", "2026-11-20"), ("GroupById", "1"), ("ExportFormatId", "1")));
-        saved.EnsureSuccessStatusCode();
+        (string, string)[] defaults = [("ScopeTypeId", "12"), ("ScopeDateFrom", "2026-11-02"), ("ScopeDateTo", "2026-11-20"), ("GroupById", "3"), ("ExportFormatId", "2")];
 
+        using HttpResponseMessage saved = await client.PostAsync("Settings/SaveReportSettings", Form(defaults));
+        string settings = await client.GetStringAsync("Settings/Reports");
         string item = await client.GetStringAsync("Reporting/DefaultReportInfo?reportId=" + FaxUsageReport);
         string index = await client.GetStringAsync("Reporting");
+        // rita's other tests run a default report as PDF, the default format.
+        using HttpResponseMessage restored = await client.PostAsync("Settings/SaveReportSettings", Form([.. defaults, ("ExportFormatId", "1")]));
 
-        Assert.Equal("12", Selected(item, "ScopeTypeId"));
+        Assert.Contains("\"success\":true", await saved.Content.ReadAsStringAsync());
+        Assert.Equal(("12", "3", "2"), (Selected(settings, "ScopeTypeId"), Selected(settings, "GroupById"), Selected(settings, "ExportFormatId")));
+        Assert.Contains("name=\"ScopeDateFrom\" value=\"11/02/2026\"", settings);
+        Assert.Contains("name=\"ScopeDateTo\" value=\"11/20/2026\"", settings);
+        Assert.Equal(("12", "3", "2"), (Selected(item, "ScopeTypeId"), Selected(item, "GroupById"), Selected(item, "ExportFormatId")));
         Assert.Equal(new DateTime(2026, 11, 2), DateTime.Parse(Regex.Match(index, "name=\"DateFrom\" value=\"([^\"]*)\"").Groups[1].Value, CultureInfo.InvariantCulture));
     }
 

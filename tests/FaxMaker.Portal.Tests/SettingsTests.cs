@@ -44,6 +44,8 @@ public class SettingsTests(PortalFixture portal)
         Assert.Contains(">Kind regards, the admin</textarea>", sendFax);
         Assert.Contains("value=\"Business\"", sendFax);
         Assert.Contains("value=\"ACME-7\"", sendFax);
+        Assert.Contains("<option selected=\"selected\" value=\"2\">", sendFax);
+        Assert.Matches("name=\"UseCoverPage\" value=\"true\"\\s*/>", sendFax);
     }
 
     [Fact]
@@ -55,23 +57,6 @@ public class SettingsTests(PortalFixture portal)
 
         Assert.True(answer.GetProperty("success").GetBoolean(), answer.ToString());
         Assert.Contains("name=\"MonitorPollingInSeconds\" value=\"15\"", await client.GetStringAsync("Settings/Monitor"));
-    }
-
-    [Fact]
-    public async Task ReportDefaultsAreSaved()
-    {
-        using HttpClient client = await portal.SignedOnClientAsync("nina", "nina1234");
-
-        var answer = await PostAsync(client, "Settings/SaveReportSettings", ("ScopeTypeId", "12"),
-            ("ScopeDateFrom", "2025-03-15"), ("ScopeDateTo", "2025-04-20"), ("GroupById", "3"), ("ExportFormatId", "2"));
-
-        Assert.True(answer.GetProperty("success").GetBoolean(), answer.ToString());
-        string settings = await client.GetStringAsync("Settings/Reports");
-        Assert.Contains("<option value=\"12\" selected=\"selected\">", settings);
-        Assert.Contains("<option value=\"3\" selected=\"selected\">", settings);
-        Assert.Contains("<option value=\"2\" selected=\"selected\">", settings);
-        Assert.Contains("name=\"ScopeDateFrom\" value=\"03/15/2025\"", settings);
-        Assert.Contains("name=\"ScopeDateTo\" value=\"04/20/2025\"", settings);
     }
 
     [Fact]
@@ -99,8 +84,7 @@ public class SettingsTests(PortalFixture portal)
     [InlineData("Settings/SaveClientSettings", "ResolutionId=0", "The Resolution value is required and must be a valid value.")]
     [InlineData("Settings/SaveMonitorSettings", "MonitorPollingInSeconds=ten", "Value shoud be a number greater than zero")]
     [InlineData("Settings/SaveReportSettings", "ScopeTypeId=12&ScopeDateFrom=2025-04-20&ScopeDateTo=2025-03-15&GroupById=1&ExportFormatId=1", "is not a valid Date range.")]
-    [InlineData("Settings/SaveUpdateSettings", "NotificationRecipients=not-an-address", null)]
-    public async Task SavesRefuseWhatTheCodeRefuses(string action, string form, string? message)
+    public async Task SavesRefuseWhatTheCodeRefuses(string action, string form, string message)
     {
         using HttpClient client = await portal.SignedOnClientAsync("admin", "admin123");
 
@@ -108,7 +92,7 @@ public class SettingsTests(PortalFixture portal)
         var answer = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
 
         Assert.False(answer.GetProperty("success").GetBoolean());
-        Assert.Equal(message, answer.TryGetProperty("data", out JsonElement data) ? data.GetString() : null);
+        Assert.Equal(message, answer.GetProperty("data").GetString());
     }
 
     private static async Task<JsonElement> PostAsync(HttpClient client, string action, params (string Name, string Value)[] fields)

@@ -94,7 +94,7 @@ namespace LANDETRO.FaxMaker.Settings
             {
                 case ReportExportFormat.Excel: return ".xls";
                 case ReportExportFormat.CSV: return ".csv";
-                case ReportExportFormat.CSVGZip: return ".csv.gz";
+                case ReportExportFormat.CSVGZip: return ".zip";
                 default: return ".pdf";
             }
         }

@@ -1,5 +1,5 @@
-// Stand-in fax server: writes a report's rows as a file of the asked format (CSV, gzip-compressed
-// CSV, a spreadsheet in the Excel 2003 XML format, or a one-font PDF).
+// Stand-in fax server: writes a report's rows as a file of the asked format (CSV, a zip archive
+// holding the CSV, a spreadsheet in the Excel 2003 XML format, or a one-font PDF).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -13,12 +13,12 @@ namespace FaxServer
 {
     public static class ReportFile
     {
-        public static byte[] Write(ReportExportFormat format, string title, IList<string[]> rows)
+        public static byte[] Write(ReportExportFormat format, string name, string title, IList<string[]> rows)
         {
             switch (format)
             {
                 case ReportExportFormat.CSV: return Encoding.UTF8.GetBytes(Csv(rows));
-                case ReportExportFormat.CSVGZip: return GZip(Encoding.UTF8.GetBytes(Csv(rows)));
+                case ReportExportFormat.CSVGZip: return Zip(Helper.GetAttachmentName(ReportExportFormat.CSV, name), Encoding.UTF8.GetBytes(Csv(rows)));
                 case ReportExportFormat.Excel: return Encoding.UTF8.GetBytes(Spreadsheet(title, rows));
                 default: return Pdf(title, rows);
             }
@@ -35,13 +35,14 @@ namespace FaxServer
             return value.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? value : "\"" + value.Replace("\"", "\"\"") + "\"";
         }
 
-        private static byte[] GZip(byte[] data)
+        private static byte[] Zip(string entryName, byte[] data)
         {
             using (var output = new MemoryStream())
             {
-                using (var gzip = new GZipStream(output, CompressionMode.Compress))
+                using (var zip = new ZipArchive(output, ZipArchiveMode.Create))
+                using (Stream entry = zip.CreateEntry(entryName).Open())
                 {
-                    gzip.Write(data, 0, data.Length);
+                    entry.Write(data, 0, data.Length);
                 }
 
                 return output.ToArray();

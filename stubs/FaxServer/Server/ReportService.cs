@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LANDETRO.FaxMaker.Archiving.DataLayer.Common;
-using LANDETRO.FaxMaker.DataContract;
 using LANDETRO.FaxMaker.Settings;
 using LANDETRO.FaxMaker.WCF.Reporting.ServiceObjects;
 using SettingsHelper = LANDETRO.FaxMaker.Settings.Helper;
@@ -110,7 +109,7 @@ namespace FaxServer
             }
 
             string title = string.Format("{0} ({1} - {2})", reportName, Format(periodDates == null ? null : periodDates.DateFrom), Format(periodDates == null ? null : periodDates.DateTo));
-            return ReportFile.Write(exportFormat, title, rows);
+            return ReportFile.Write(exportFormat, reportName, title, rows);
         }
 
         /// <summary>

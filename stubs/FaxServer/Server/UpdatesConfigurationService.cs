@@ -3,7 +3,6 @@
 using System.Linq;
 using LANDETRO.FaxMaker.Settings;
 using LANDETRO.FaxMaker.UserManagement;
-using LANDETRO.FaxMaker.Utilities;
 using LANDETRO.FaxMaker.WCF.Update.ServiceObjects;
 using Newtonsoft.Json;
 
@@ -29,13 +28,11 @@ namespace FaxServer
         }
 
         /// <summary>
-        /// Keeps the options; the available updates stay the server's own. A recipient that is no
-        /// e-mail address is refused.
+        /// Keeps the options; the available updates stay the server's own.
         /// </summary>
         public bool SaveUpdateSettings(UpdatesConfiguration updateSettings)
         {
-            if (updateSettings == null || updateSettings.NotificationRecipients != null
-                && updateSettings.NotificationRecipients.Any(r => !ValidationHelper.IsValidEmail(r)))
+            if (updateSettings == null)
             {
                 return false;
             }

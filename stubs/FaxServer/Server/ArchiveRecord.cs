@@ -1,9 +1,9 @@
-// Stand-in for the fax server's data contracts: one fax or SMS as the archive keeps it, which the
+// Stand-in fax server: one fax or SMS as the archive keeps it, which the
 // stand-in's reports are built from.
 using System;
 using LANDETRO.FaxMaker.Archiving.DataLayer.Common;
 
-namespace LANDETRO.FaxMaker.DataContract
+namespace FaxServer
 {
     public class ArchiveRecord
     {
