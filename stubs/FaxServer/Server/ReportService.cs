@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using LANDETRO.FaxMaker.Archiving.DataLayer.Common;
+using LANDETRO.FaxMaker.DataContract;
 using LANDETRO.FaxMaker.Settings;
 using LANDETRO.FaxMaker.WCF.Reporting.ServiceObjects;
 using SettingsHelper = LANDETRO.FaxMaker.Settings.Helper;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using LANDETRO.FaxMaker.DataContract;
 using LANDETRO.FaxMaker.FMDataContract;
 using LANDETRO.FaxMaker.Settings;
 using Newtonsoft.Json;

@@ -4,6 +4,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
 using LANDETRO.Common.Logging;
+using LANDETRO.FaxMaker.DataContract;
 using LANDETRO.FaxMaker.Portal.UI.Localization;
 using LANDETRO.FaxMaker.Portal.UI.Models;
 using LANDETRO.FaxMaker.Portal.UI.Other;

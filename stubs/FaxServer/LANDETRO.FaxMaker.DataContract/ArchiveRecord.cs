@@ -3,7 +3,7 @@
 using System;
 using LANDETRO.FaxMaker.Archiving.DataLayer.Common;
 
-namespace FaxServer
+namespace LANDETRO.FaxMaker.DataContract
 {
     public class ArchiveRecord
     {
