@@ -135,8 +135,8 @@ namespace FaxServer
         /// </summary>
         private static User FindMailbox(string password, string email)
         {
-            User user = string.IsNullOrEmpty(email) ? null : Store.Current.FindUser(email);
-            return user != null && user.Exchange && user.Password == password ? user : null;
+            User user = string.IsNullOrEmpty(email) ? null : Store.Current.FindUser(email, password);
+            return user != null && user.Exchange ? user : null;
         }
 
         /// <summary>

@@ -27,8 +27,8 @@ namespace FaxServer
 
             lock (Store.Current)
             {
-                User user = Store.Current.FindUser(email);
-                if (user == null || user.Password != password)
+                User user = Store.Current.FindUser(email, password);
+                if (user == null)
                 {
                     return new FaxResult();
                 }

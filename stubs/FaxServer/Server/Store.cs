@@ -60,6 +60,15 @@ namespace FaxServer
         }
 
         /// <summary>
+        /// The user whose name or e-mail is the login and whose password this is; null if none.
+        /// </summary>
+        public User FindUser(string login, string password)
+        {
+            User user = FindUser(login);
+            return user != null && user.Password == password ? user : null;
+        }
+
+        /// <summary>
         /// The fax lines, with what each is doing.
         /// </summary>
         public List<FaxLine> Lines { get; set; }

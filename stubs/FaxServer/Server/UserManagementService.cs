@@ -14,8 +14,8 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                User user = Store.Current.FindUser(username);
-                if (user == null || user.Password != password)
+                User user = Store.Current.FindUser(username, password);
+                if (user == null)
                 {
                     return null;
                 }
@@ -32,8 +32,8 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                User user = Store.Current.FindUser(username);
-                if (user == null || user.Password != oldPassword)
+                User user = Store.Current.FindUser(username, oldPassword);
+                if (user == null)
                 {
                     throw new FaultException("The user name or the old password is wrong.");
                 }
