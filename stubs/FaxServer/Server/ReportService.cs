@@ -2,7 +2,6 @@
 // faxes and SMS, inside the date range and filters asked for, and handed out in chunks.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using LANDETRO.FaxMaker.Archiving.DataLayer.Common;
 using LANDETRO.FaxMaker.DataContract;
@@ -68,8 +67,7 @@ namespace FaxServer
                 Convert.ToBase64String(attachment, Base64FormattingOptions.InsertLineBreaks),
                 "--" + boundary + "--",
                 "");
-            Directory.CreateDirectory(Store.Outbox);
-            File.WriteAllText(Path.Combine(Store.Outbox, string.Format("{0:yyyyMMddHHmmssfff}-{1}.eml", DateTime.Now, Guid.NewGuid().ToString("N"))), mail);
+            Store.WriteMail(mail, ".eml");
         }
 
         private static byte[] CreateReport(string reportName, ReportType reportType, ReportExportFormat exportFormat, DateRange periodDates, IList<ReportFilter> reportFilters)

@@ -96,9 +96,16 @@ namespace FaxServer
 
         public static void SendMail(string to, string subject, string body)
         {
+            WriteMail(string.Format("To: {0}\nSubject: {1}\n\n{2}\n", to, subject, body), ".txt");
+        }
+
+        /// <summary>
+        /// Delivers a mail, as it is written, to a new file of the outbox.
+        /// </summary>
+        public static void WriteMail(string mail, string extension)
+        {
             Directory.CreateDirectory(Outbox);
-            string file = Path.Combine(Outbox, string.Format("{0:yyyyMMddHHmmssfff}-{1}.txt", DateTime.Now, Guid.NewGuid().ToString("N")));
-            File.WriteAllText(file, string.Format("To: {0}\nSubject: {1}\n\n{2}\n", to, subject, body));
+            File.WriteAllText(Path.Combine(Outbox, string.Format("{0:yyyyMMddHHmmssfff}-{1}{2}", DateTime.Now, Guid.NewGuid().ToString("N"), extension)), mail);
         }
 
         private static Store Load()
