@@ -75,7 +75,7 @@ namespace FaxServer
             bool sms = reportType.IsSMSUsage() || reportType == ReportType.SMSSummaryReport;
             DateTime from = periodDates == null || periodDates.DateFrom == null ? DateTime.MinValue : periodDates.DateFrom.Value;
             DateTime to = periodDates == null || periodDates.DateTo == null ? DateTime.MaxValue : periodDates.DateTo.Value;
-            IEnumerable<IGrouping<int, ReportFilter>> filters = (reportFilters ?? new List<ReportFilter>()).GroupBy(f => f.FilterType);
+            List<IGrouping<int, ReportFilter>> filters = (reportFilters ?? new List<ReportFilter>()).GroupBy(f => f.FilterType).ToList();
             List<ArchiveRecord> records = Records()
                 .Where(r => r.IsSms == sms && r.Date >= from && r.Date <= to)
                 .Where(r => filters.All(f => f.Any(filter => Matches(r, (FilterType)f.Key, filter.FilterValue))))
