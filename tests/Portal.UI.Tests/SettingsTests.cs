@@ -49,6 +49,21 @@ public class SettingsTests
     }
 
     [Fact]
+    public void AccountAndCharacterKeysIgnoreCaseAfterLoading()
+    {
+        var settings = PortalSettings.Current;
+        settings.SetTerminalColor("Bob", "roomTitle", "#010203");
+        settings.CombatQuickBarByCharacter["Hero"] = new List<string> { "slash" };
+        settings.LastCharacterByAccount["Bob"] = "Hero";
+        settings.Save();
+
+        var loaded = LoadFromDisk();
+        Assert.Equal("#010203", loaded.GetTerminalColor("bob", "roomTitle"));
+        Assert.Equal("slash", Assert.Single(loaded.CombatQuickBarByCharacter["HERO"]));
+        Assert.Equal("Hero", loaded.LastCharacterByAccount["bob"]);
+    }
+
+    [Fact]
     public void FirstRunChecklistCompletesWhenEveryCategoryIsCoveredAndIsSaved()
     {
         var firstRun = FirstRunService.Instance;
