@@ -5,7 +5,7 @@ namespace Portal.UI.Audio;
 /// <summary>
 /// Reports what the audio engine does. Failures and device changes go to
 /// <see cref="DiagnosticsService"/>; routine starts, skips and steals go to the trace output.
-/// Nothing is reported while the engine is disabled.
+/// Cue reports are dropped while the engine is disabled; a device change is always recorded.
 /// </summary>
 public static class AudioDiagnostics
 {
