@@ -14,17 +14,15 @@ document.addEventListener('submit', function (e) {
         message.textContent = 'ConfirmPasswordNotMatch';
         return;
     }
-    fetch(form.action, { method: 'POST', body: new URLSearchParams(new FormData(form)), credentials: 'same-origin', headers: { 'X-Requested-With': 'XMLHttpRequest' } })
-        .then(function (response) { return response.json(); })
-        .then(function (result) {
-            if (!result.success) {
-                message.textContent = result.data || message.getAttribute('data-failed');
-            } else if (message.hasAttribute('data-done')) {
-                message.textContent = message.getAttribute('data-done');
-            } else if (form.hasAttribute('data-next')) {
-                window.location.href = form.getAttribute('data-next');
-            } else {
-                window.location.reload();
-            }
-        });
+    ajax.send(form.action, new URLSearchParams(new FormData(form)), function (result) {
+        if (!result.success) {
+            message.textContent = result.data || message.getAttribute('data-failed');
+        } else if (message.hasAttribute('data-done')) {
+            message.textContent = message.getAttribute('data-done');
+        } else if (form.hasAttribute('data-next')) {
+            window.location.href = form.getAttribute('data-next');
+        } else {
+            window.location.reload();
+        }
+    });
 });

@@ -14,14 +14,12 @@
         body.append('pwd', form.pwd.value);
         body.append('rememberMe', form.rememberMe.checked);
         body.append('redirectUrl', new URLSearchParams(window.location.search).get('ReturnUrl') || '');
-        fetch(form.action, { method: 'POST', body: body, credentials: 'same-origin', headers: { 'X-Requested-With': 'XMLHttpRequest' } })
-            .then(function (response) { return response.json(); })
-            .then(function (result) {
-                if (result.success) {
-                    window.location.href = result.data.defaultUrl;
-                } else {
-                    status.textContent = result.data;
-                }
-            });
+        ajax.send(form.action, body, function (result) {
+            if (result.success) {
+                window.location.href = result.data.defaultUrl;
+            } else {
+                status.textContent = result.data;
+            }
+        });
     });
 })();

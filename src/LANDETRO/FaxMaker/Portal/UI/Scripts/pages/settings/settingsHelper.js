@@ -2,14 +2,12 @@
 // each form with the class settings-form posts its fields to its save action.
 var settingsHelper = {
     send: function (url, body, status, done) {
-        fetch(url, { method: body ? 'POST' : 'GET', body: body, credentials: 'same-origin', headers: { 'X-Requested-With': 'XMLHttpRequest' } })
-            .then(function (response) { return response.json(); })
-            .then(function (result) {
-                status.textContent = result.success ? 'OK' : (typeof result.data === 'string' ? result.data : status.getAttribute('data-error'));
-                if (result.success && done) {
-                    done(result);
-                }
-            });
+        ajax.send(url, body, function (result) {
+            status.textContent = result.success ? 'OK' : (typeof result.data === 'string' ? result.data : status.getAttribute('data-error'));
+            if (result.success && done) {
+                done(result);
+            }
+        });
     }
 };
 Array.prototype.forEach.call(document.querySelectorAll('form.settings-form'), function (form) {
