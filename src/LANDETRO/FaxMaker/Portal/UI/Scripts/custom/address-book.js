@@ -11,19 +11,20 @@ var addressBook = (function ()
     var message = document.getElementById('contactMessage');
     var contacts = {};
 
-    function call(action, data)
+    function call(action, data, done)
     {
-        return fetch(url + action, { method: 'POST', body: data, credentials: 'same-origin' })
-            .then(function (response) { return response.json(); })
-            .then(function (answer)
+        ajax.send(url + action, data, function (answer)
+        {
+            message.textContent = answer.success ? '' : answer.data;
+            if (answer.success && answer.data)
             {
-                message.textContent = answer.success ? '' : answer.data;
-                if (answer.success && answer.data)
-                {
-                    render(answer.data);
-                }
-                return answer.success;
-            });
+                render(answer.data);
+            }
+            if (answer.success && done)
+            {
+                done();
+            }
+        });
     }
 
     function add(parent, tag, text)
@@ -85,21 +86,13 @@ var addressBook = (function ()
 
     function load(hasExchange)
     {
-        return fetch(url + 'GetRecipients' + (hasExchange === undefined ? '' : '?hasExchange=' + hasExchange), { credentials: 'same-origin' })
-            .then(function (response) { return response.json(); })
-            .then(function (answer) { render(answer.data); });
+        ajax.send(url + 'GetRecipients' + (hasExchange === undefined ? '' : '?hasExchange=' + hasExchange), null, function (answer) { render(answer.data); });
     }
 
     form.onsubmit = function (e)
     {
         e.preventDefault();
-        call('SaveRecipient', new FormData(form)).then(function (saved)
-        {
-            if (saved)
-            {
-                form.reset();
-            }
-        });
+        call('SaveRecipient', new FormData(form), function () { form.reset(); });
     };
 
     form.onreset = function ()
@@ -114,9 +107,7 @@ var addressBook = (function ()
         call('DeleteRecipients', data);
     };
 
-    fetch(url + 'UserHasExchange', { credentials: 'same-origin' })
-        .then(function (response) { return response.json(); })
-        .then(function (answer) { return load(answer.success); });
+    ajax.send(url + 'UserHasExchange', null, function (answer) { load(answer.success); });
 
     return {
         // The checked contacts as "Name <number>", for the To field.

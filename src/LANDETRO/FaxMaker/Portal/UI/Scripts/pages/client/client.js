@@ -35,16 +35,14 @@
             data.set('FileOrder', (token ? [token] : []).concat(fUpload.append(data)).join(','));
         }
         result.textContent = '...';
-        fetch(form.action, { method: 'POST', body: data, credentials: 'same-origin' })
-            .then(function (response) { return response.json(); })
-            .then(function (answer)
+        ajax.send(form.action, data, function (answer)
+        {
+            result.textContent = answer.success ? form.getAttribute('data-sent') : (errors[answer.data.Error] || answer.data.Error || answer.data);
+            if (answer.success && token)
             {
-                result.textContent = answer.success ? form.getAttribute('data-sent') : (errors[answer.data.Error] || answer.data.Error || answer.data);
-                if (answer.success && token)
-                {
-                    form.removeAttribute('data-token');
-                    document.getElementById('uploadedDocument').textContent = '';
-                }
-            });
+                form.removeAttribute('data-token');
+                document.getElementById('uploadedDocument').textContent = '';
+            }
+        });
     };
 })();
