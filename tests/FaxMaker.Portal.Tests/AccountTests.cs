@@ -1,6 +1,7 @@
 using System.Net;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using static FaxMaker.Portal.Tests.PortalFixture;
 
 namespace FaxMaker.Portal.Tests;
 
@@ -109,13 +110,5 @@ public class AccountTests(PortalFixture portal)
         JsonElement answer = await PostAsync(client, "Home/ChangePassword", ("oldPassword", oldPassword), ("newPassword", newPassword));
         Assert.False(answer.GetProperty("success").GetBoolean());
         return answer.GetProperty("data").GetString();
-    }
-
-    private static async Task<JsonElement> PostAsync(HttpClient client, string path, params (string Name, string Value)[] fields)
-    {
-        var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Name, f.Value)));
-        using HttpResponseMessage response = await client.PostAsync(path, form);
-        response.EnsureSuccessStatusCode();
-        return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
     }
 }

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json;
+using static FaxMaker.Portal.Tests.PortalFixture;
 
 namespace FaxMaker.Portal.Tests;
 
@@ -49,7 +50,7 @@ public class ClientTests(PortalFixture portal)
         using HttpClient client = await portal.SignedOnClientAsync("anna", "anna1234");
         Assert.Contains("name=\"Message\"", await client.GetStringAsync("Client/SmsClient"));
 
-        var answer = await PostAsync(client, "Client/SendSms", new() { ["To"] = to, ["Message"] = message });
+        var answer = await PostAsync(client, "Client/SendSms", ("To", to), ("Message", message));
 
         Assert.Equal(success, answer.GetProperty("success").GetBoolean());
         Assert.Equal(errorCode, answer.GetProperty("data").GetProperty("Error").GetInt32());
@@ -80,7 +81,7 @@ public class ClientTests(PortalFixture portal)
         var edited = await SaveContactAsync(client, "Petra", "555-0201", "FmPrivate", id);
         Assert.Equal("555-0201", FindContact(edited, "Petra")!.Value.GetProperty("FaxNumber").GetString());
 
-        var deleted = await PostAsync(client, "Client/DeleteRecipient", new() { ["Id"] = id, ["ContactType"] = "FmPrivate" });
+        var deleted = await PostAsync(client, "Client/DeleteRecipient", ("Id", id), ("ContactType", "FmPrivate"));
         Assert.Null(FindContact(deleted, "Petra"));
     }
 
@@ -94,10 +95,10 @@ public class ClientTests(PortalFixture portal)
 
         var seenByFred = FindContact(await GetContactsAsync(fred), "Quentin")!.Value;
         Assert.False(seenByFred.GetProperty("CanEdit").GetBoolean());
-        var refused = await PostAsync(fred, "Client/DeleteRecipient", new() { ["Id"] = id, ["ContactType"] = "FmShared" });
+        var refused = await PostAsync(fred, "Client/DeleteRecipient", ("Id", id), ("ContactType", "FmShared"));
         Assert.Equal("DeleteFailed", refused.GetProperty("data").GetString());
 
-        var deleted = await PostAsync(anna, "Client/DeleteRecipients", new() { ["contacts"] = $"[{{\"Id\":\"{id}\",\"ContactType\":1}}]" });
+        var deleted = await PostAsync(anna, "Client/DeleteRecipients", ("contacts", $"[{{\"Id\":\"{id}\",\"ContactType\":1}}]"));
         Assert.Null(FindContact(deleted, "Quentin"));
     }
 
@@ -124,7 +125,7 @@ public class ClientTests(PortalFixture portal)
     {
         using HttpClient client = await portal.SignedOnClientAsync("anna", "anna1234");
 
-        var answer = await PostAsync(client, "Client/SaveRecipient", new() { ["FirstName"] = firstName, ["FaxNumber"] = fax, ["MobileNumber"] = mobile, ["PhoneNumber"] = phone });
+        var answer = await PostAsync(client, "Client/SaveRecipient", ("FirstName", firstName), ("FaxNumber", fax), ("MobileNumber", mobile), ("PhoneNumber", phone));
 
         Assert.False(answer.GetProperty("success").GetBoolean());
         Assert.Equal(refusal, answer.GetProperty("data").GetString());
@@ -169,7 +170,7 @@ public class ClientTests(PortalFixture portal)
 
     private static Task<JsonElement> SaveContactAsync(HttpClient client, string firstName, string fax, string type, string id = "")
     {
-        return PostAsync(client, "Client/SaveRecipient", new() { ["Id"] = id, ["FirstName"] = firstName, ["LastName"] = "Test", ["FaxNumber"] = fax, ["ContactType"] = type });
+        return PostAsync(client, "Client/SaveRecipient", ("Id", id), ("FirstName", firstName), ("LastName", "Test"), ("FaxNumber", fax), ("ContactType", type));
     }
 
     private static Task<JsonElement> GetContactsAsync(HttpClient client)
@@ -180,12 +181,6 @@ public class ClientTests(PortalFixture portal)
     private static async Task<JsonElement> GetJsonAsync(HttpClient client, string url)
     {
         return JsonDocument.Parse(await client.GetStringAsync(url)).RootElement;
-    }
-
-    private static async Task<JsonElement> PostAsync(HttpClient client, string url, Dictionary<string, string> fields)
-    {
-        using HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(fields));
-        return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
     }
 
     /// <summary>

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json;
+using static FaxMaker.Portal.Tests.PortalFixture;
 
 namespace FaxMaker.Portal.Tests;
 
@@ -112,11 +113,5 @@ public class MonitorTests(PortalFixture portal)
         JsonElement answer = JsonDocument.Parse(await client.GetStringAsync(url)).RootElement;
         Assert.True(answer.GetProperty("success").GetBoolean(), answer.ToString());
         return answer.GetProperty("data");
-    }
-
-    private static async Task<JsonElement> PostAsync(HttpClient client, string url, params (string Name, string Value)[] fields)
-    {
-        using HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(fields.Select(f => KeyValuePair.Create(f.Name, f.Value))));
-        return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
     }
 }

@@ -52,16 +52,18 @@ public sealed class PortalFixture : IDisposable
     /// <summary>
     /// Posts the log-on form as the log-on page does; returns the JSON answer.
     /// </summary>
-    public static async Task<JsonElement> LogOnAsync(HttpClient client, string user, string password, string redirectUrl = "")
+    public static Task<JsonElement> LogOnAsync(HttpClient client, string user, string password, string redirectUrl = "")
     {
-        var form = new FormUrlEncodedContent(new Dictionary<string, string>
-        {
-            ["uname"] = user,
-            ["pwd"] = password,
-            ["rememberMe"] = "false",
-            ["redirectUrl"] = redirectUrl,
-        });
-        using HttpResponseMessage response = await client.PostAsync("Home/LoginUser", form);
+        return PostAsync(client, "Home/LoginUser", ("uname", user), ("pwd", password), ("rememberMe", "false"), ("redirectUrl", redirectUrl));
+    }
+
+    /// <summary>
+    /// Posts the fields as a form, as the portal's scripts do; returns the JSON answer.
+    /// </summary>
+    public static async Task<JsonElement> PostAsync(HttpClient client, string path, params (string Name, string Value)[] fields)
+    {
+        using var form = new FormUrlEncodedContent(fields.Select(f => KeyValuePair.Create(f.Name, f.Value)));
+        using HttpResponseMessage response = await client.PostAsync(path, form);
         response.EnsureSuccessStatusCode();
         return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
     }

@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.Json;
+using static FaxMaker.Portal.Tests.PortalFixture;
 
 namespace FaxMaker.Portal.Tests;
 
@@ -93,12 +94,5 @@ public class SettingsTests(PortalFixture portal)
 
         Assert.False(answer.GetProperty("success").GetBoolean());
         Assert.Equal(message, answer.GetProperty("data").GetString());
-    }
-
-    private static async Task<JsonElement> PostAsync(HttpClient client, string action, params (string Name, string Value)[] fields)
-    {
-        using var form = new FormUrlEncodedContent(fields.Select(f => KeyValuePair.Create(f.Name, f.Value)));
-        using HttpResponseMessage response = await client.PostAsync(action, form);
-        return JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement;
     }
 }
