@@ -7,11 +7,10 @@
     }
     var base = root.getAttribute('data-base');
     var status = document.getElementById('report-status');
-    var ajax = { credentials: 'same-origin', headers: { 'X-Requested-With': 'XMLHttpRequest' } };
 
     function call(action, body) {
-        var options = body ? { method: 'POST', body: body, credentials: ajax.credentials, headers: ajax.headers } : ajax;
-        return fetch(base + action, options).then(function (response) { return response.json(); });
+        return fetch(base + action, { method: body ? 'POST' : 'GET', body: body, credentials: 'same-origin', headers: { 'X-Requested-With': 'XMLHttpRequest' } })
+            .then(function (response) { return response.json(); });
     }
 
     function answer(done) {
