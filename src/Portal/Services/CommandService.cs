@@ -15,15 +15,6 @@ public sealed class CommandService
     }
 
     /// <summary>Sends a "command.request" and returns its correlation id.</summary>
-    public async Task<Result<string>> SendCommandAsync(string command, CancellationToken ct = default)
-    {
-        var correlationId = Guid.NewGuid().ToString("N");
-        var envelope = new MessageEnvelope(
-            ProtocolVersion.Current, MessageCategory.Command, "command.request",
-            correlationId, null, ProtocolSerializer.SerializePayload(new CommandRequestPayload(command)));
-        var sendResult = await _connection.SendAsync(envelope, ct).ConfigureAwait(false);
-        return sendResult.IsSuccess
-            ? Result<string>.Success(correlationId)
-            : Result<string>.Failure(sendResult.Errors);
-    }
+    public Task<Result<string>> SendCommandAsync(string command, CancellationToken ct = default) =>
+        GameRequest.SendTrackedAsync(_connection, "command.request", new CommandRequestPayload(command), ct);
 }

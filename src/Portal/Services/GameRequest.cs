@@ -11,12 +11,20 @@ namespace Portal.Services;
 internal static class GameRequest
 {
     public static async Task<Result> SendAsync<T>(
+        IWebSocketConnection connection, string messageType, T payload, CancellationToken ct) =>
+        await SendTrackedAsync(connection, messageType, payload, ct).ConfigureAwait(false);
+
+    /// <summary>As <see cref="SendAsync{T}"/>, and returns the request's correlation id.</summary>
+    public static async Task<Result<string>> SendTrackedAsync<T>(
         IWebSocketConnection connection, string messageType, T payload, CancellationToken ct)
     {
+        var correlationId = Guid.NewGuid().ToString("N");
         var envelope = new MessageEnvelope(
             ProtocolVersion.Current, MessageCategory.Command, messageType,
-            Guid.NewGuid().ToString("N"), null, ProtocolSerializer.SerializePayload(payload));
+            correlationId, null, ProtocolSerializer.SerializePayload(payload));
         var sendResult = await connection.SendAsync(envelope, ct).ConfigureAwait(false);
-        return sendResult.IsSuccess ? Result.Success() : Result.Failure(sendResult.Errors);
+        return sendResult.IsSuccess
+            ? Result<string>.Success(correlationId)
+            : Result<string>.Failure(sendResult.Errors);
     }
 }
