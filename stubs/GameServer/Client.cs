@@ -113,5 +113,5 @@ internal sealed partial class Client
 
     /// <summary>Reports a protocol error ("protocol.error", category Error).</summary>
     public Task ErrorAsync(string? correlationId, string code, string message) =>
-        SendAsync(MessageCategory.Error, "protocol.error", correlationId, new { code, message });
+        SendAsync(MessageCategory.Error, "protocol.error", correlationId, new ProtocolErrorPayload(code, message));
 }
