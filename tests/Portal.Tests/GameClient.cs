@@ -67,12 +67,19 @@ internal sealed class GameClient : IAsyncDisposable
     public ChatState Chat { get; } = new();
     public RecordingServiceSink Services { get; } = new();
 
-    public static async Task<GameClient> LogInAsync(GameServerFixture server, string user, string password)
+    /// <summary>
+    /// With <paramref name="startEvents"/> false the caller starts the event loop, so that what it
+    /// does first is done before any answer is handled.
+    /// </summary>
+    public static async Task<GameClient> LogInAsync(GameServerFixture server, string user, string password, bool startEvents = true)
     {
         var client = new GameClient(await server.LogInAsync(user, password));
-        client.Events.Start(CancellationToken.None);
-        // The last thing the server pushes when a session starts.
-        await client.WaitForAsync<RadioPreferencesPayload>("onRadioPreferencesReceived");
+        if (startEvents)
+        {
+            client.Events.Start(CancellationToken.None);
+            // The last thing the server pushes when a session starts.
+            await client.WaitForAsync<RadioPreferencesPayload>("onRadioPreferencesReceived");
+        }
         return client;
     }
 

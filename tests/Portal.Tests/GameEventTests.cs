@@ -139,12 +139,14 @@ public sealed class GameEventTests(GameServerFixture server)
     [Fact]
     public async Task ChatEchoesASentCommandOnceAndKeepsARosterSyncsOutput()
     {
-        await using var alice = await GameClient.LogInAsync(server, "alice", "wonderland");
+        // The answers are handled only once the command is tracked, however busy the machine.
+        await using var alice = await GameClient.LogInAsync(server, "alice", "wonderland", startEvents: false);
 
         // As PortalBootstrap.SendPartyRosterRequestAsync tracks it.
         var sent = await new CommandService(alice.Connection).SendCommandAsync("party list");
         alice.Chat.TrackSent(sent.Value, "party list", ChatCommandPurpose.UserCommand);
         alice.Chat.TrackSent(sent.Value, "party list", ChatCommandPurpose.PartyRosterSync);
+        alice.Events.Start(CancellationToken.None);
 
         await GameClient.WaitUntilAsync(() => alice.Chat.HasPartyRoster);
         await GameClient.WaitUntilAsync(() => alice.Chat.Messages.Any(m => m.Channel == ChatChannel.System && m.Text.EndsWith("st>")));
