@@ -222,13 +222,13 @@ public sealed class PortalBootstrap : IAsyncDisposable {
                 }
             },
             onCommandPrompt: prompt => {
-                _viewModel.Chat.ApplyCommandPrompt(prompt);
+                OnUi(() => _viewModel.Chat.ApplyCommandPrompt(prompt));
                 _viewModel.Character.ApplyCommandPrompt(
                     prompt.CommandReady, prompt.State, prompt.IsAlive,
                     prompt.Hp, prompt.MaxHp, prompt.Mana, prompt.MaxMana,
                     prompt.Stamina, prompt.MaxStamina, prompt.InCombat);
             },
-            onCombatOutput: combat => _viewModel.Chat.ApplyCombatOutput(combat),
+            onCombatOutput: combat => OnUi(() => _viewModel.Chat.ApplyCombatOutput(combat)),
             onRadioCatalogueReceived: payload => {
                 _viewModel.Radio.ApplyCatalogue(payload);
                 try {
@@ -960,17 +960,17 @@ public sealed class PortalBootstrap : IAsyncDisposable {
         try { _reconnectCts?.Cancel(); } catch { }
         await _eventService.StopAsync().ConfigureAwait(false);
         try { await _connection.DisconnectAsync().ConfigureAwait(false); } catch { }
-        try { _monitorCts?.Cancel(); } catch { }
         OnUi(() => { _viewModel.Party.Clear(); });
         SecureCredentialStore.ClearSessionToken();
     }
 
     /// <summary>
-    /// Stops the session first, then disposes the connection and both token sources. Errors during
-    /// disposal are ignored.
+    /// Stops the session and the latency monitor first, then disposes the connection and both token
+    /// sources. Errors during disposal are ignored.
     /// </summary>
     public async ValueTask DisposeAsync() {
         await StopAsync().ConfigureAwait(false);
+        try { _monitorCts?.Cancel(); } catch { }
         try { await _connection.DisposeAsync().ConfigureAwait(false); } catch { }
         try { _monitorCts?.Dispose(); } catch { }
         try { _reconnectCts?.Dispose(); } catch { }
