@@ -26,11 +26,12 @@ public partial class MainWindow : Window
 
     private async void ConnectButton_Click(object sender, RoutedEventArgs e)
     {
+        // Connect stays disabled while a session is on, so a second log-in cannot race the running one.
         ConnectButton.IsEnabled = false;
         var result = await _bootstrap.StartAsync(UserNameBox.Text, PasswordBox.Password);
-        ConnectButton.IsEnabled = true;
         if (result.IsFailure)
         {
+            ConnectButton.IsEnabled = true;
             _bootstrap.UiService.ShowError(this, string.Join("; ", result.Errors.Select(x => x.Message)), "Connect");
             return;
         }
@@ -47,6 +48,7 @@ public partial class MainWindow : Window
         // StopAsync leaves the readouts of the ended session as they were.
         _viewModel.ConnectionStatus = "Disconnected";
         _viewModel.SessionStatus = string.Empty;
+        ConnectButton.IsEnabled = true;
     }
 
     private async void CommandLine_KeyDown(object sender, KeyEventArgs e)
