@@ -192,8 +192,12 @@ internal static partial class Server
     private static TargetRecord Target(Creature creature) =>
         new(creature.Data.Id, creature.Data.Name, creature.Data.Level, creature.Hp, creature.Data.MaxHp);
 
-    private static Task InvalidCombat(Client client, MessageEnvelope request, string? targetId, string error) =>
-        Send(client, request, "combat.result", new CombatResultPayload(false, targetId, null, 0, 0, false, error));
+    /// <summary>The client shows only a kill from the result, so the refusal also goes out as combat output.</summary>
+    private static async Task InvalidCombat(Client client, MessageEnvelope request, string? targetId, string error)
+    {
+        await Send(client, request, "combat.output", new CombatOutputPayload($"|r{error}|n"));
+        await Send(client, request, "combat.result", new CombatResultPayload(false, targetId, null, 0, 0, false, error));
+    }
 
     private static async Task AttackAsync(Client client, MessageEnvelope request)
     {
@@ -448,9 +452,13 @@ internal static partial class Server
             var seen = examine.IsInInventory
                 ? character.Inventory.ContainsKey(examine.ItemId) || character.Equipment.ContainsValue(examine.ItemId)
                 : RoomItems[character.RoomId].ContainsKey(examine.ItemId);
-            await ItemResult(client, request, seen, seen
-                ? $"{Capital(Items[examine.ItemId].Name)}: {Items[examine.ItemId].Description}"
-                : "You see no such thing.");
+            var text = seen ? $"{Capital(Items[examine.ItemId].Name)}: {Items[examine.ItemId].Description}" : "You see no such thing.";
+            await ItemResult(client, request, seen, text);
+            // The client shows an item result only when it fails, so the description also goes out as text.
+            if (seen)
+            {
+                await Send(client, request, "text.output", new TextOutputPayload(request.CorrelationId, text));
+            }
         }
     }
 
