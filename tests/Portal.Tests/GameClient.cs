@@ -99,9 +99,22 @@ internal sealed class GameClient : IAsyncDisposable
     public static async Task WaitUntilAsync(Func<bool> condition)
     {
         using var timeout = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-        while (!condition())
+        while (!Holds(condition))
         {
             await Task.Delay(20, timeout.Token);
+        }
+    }
+
+    /// <summary>A collection that the event loop is adding to may not be read this time; it is read again.</summary>
+    private static bool Holds(Func<bool> condition)
+    {
+        try
+        {
+            return condition();
+        }
+        catch (InvalidOperationException)
+        {
+            return false;
         }
     }
 

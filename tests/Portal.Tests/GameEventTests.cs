@@ -65,6 +65,18 @@ public sealed class GameEventTests(GameServerFixture server)
     }
 
     [Fact]
+    public async Task AnExaminedItemsDescriptionAndARefusedAttacksReasonReachTheTerminal()
+    {
+        await using var bob = await GameClient.LogInAsync(server, "bob", "builder");
+
+        await new ItemService(bob.Connection).SendExamineAsync("sword", isInInventory: true);
+        await new CombatService(bob.Connection).SendAttackAsync("wolf");
+
+        await GameClient.WaitUntilAsync(() => bob.Chat.Messages.Any(m => m.Text == "A short sword: A plain iron blade."));
+        await GameClient.WaitUntilAsync(() => bob.Chat.Messages.Any(m => m.Channel == ChatChannel.Combat && m.Text.Contains("There is no such target here.")));
+    }
+
+    [Fact]
     public async Task PartyInviteJoinChatAndLeaveReachBothPartyStates()
     {
         await using var alice = await GameClient.LogInAsync(server, "alice", "wonderland");
@@ -81,7 +93,7 @@ public sealed class GameEventTests(GameServerFixture server)
 
         await new PartyService(bob.Connection).SendChatAsync("hello");
         await GameClient.WaitUntilAsync(() => alice.Chat.Messages.Any(m => m.Channel == ChatChannel.Party && m.Text.Contains("hello")));
-        Assert.Contains(bob.Chat.Messages, m => m.IsCommandEcho && m.Text.Contains("hello"));
+        await GameClient.WaitUntilAsync(() => bob.Chat.Messages.Any(m => m.IsCommandEcho && m.Text.Contains("hello")));
 
         await new PartyService(bob.Connection).LeaveAsync();
         await GameClient.WaitUntilAsync(() => !alice.Party.InParty && !bob.Party.InParty);
