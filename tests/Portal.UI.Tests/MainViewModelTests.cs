@@ -29,20 +29,4 @@ public class MainViewModelTests
         Assert.True(vm.CombatSlots.All(s => s.IsEmpty));
         Assert.Same(cooling, vm.MemorizedSpells[0].Skill);
     }
-
-    [Fact]
-    public void StatRowsFollowTheCharacterAndGateIncrementsByUnspentPointsAndCaps()
-    {
-        var vm = new MainViewModel();
-        vm.Character.ApplyStats(new CharacterStatsPayload("Ann", 5, 0, 2,
-            [new CharacterStatRecord("str", "Strength", 10, 12), new CharacterStatRecord("dex", "Dexterity", 12, 12)]));
-        StatAllocationRowViewModel str = vm.StatAllocationRows[0], dex = vm.StatAllocationRows[1];
-        Assert.True(str.CanIncrement);
-        Assert.False(dex.CanIncrement);
-
-        vm.Character.ApplyStats(new CharacterStatsPayload("Ann", 5, 0, 0,
-            [new CharacterStatRecord("str", "Strength", 11, 12), new CharacterStatRecord("dex", "Dexterity", 12, 12)]));
-        Assert.Same(str, vm.StatAllocationRows[0]);
-        Assert.Equal((11, false), (str.Value, str.CanIncrement));
-    }
 }

@@ -441,7 +441,7 @@ public sealed class SpellbookItem : INotifyPropertyChanged
 
 /// <summary>
 /// The owner of the progression rows: the Combat Actions slots, the memorised spells, the skill
-/// lists built from the skills snapshot, and the level-up stat allocation.
+/// lists built from the skills snapshot.
 /// </summary>
 public sealed partial class MainViewModel
 {
@@ -456,10 +456,6 @@ public sealed partial class MainViewModel
     public ObservableCollection<ArsenalItem> Arsenal { get; } = new();
     public ObservableCollection<SpellbookItem> Spellbook { get; } = new();
     public ObservableCollection<SpellbookCategoryItem> SpellbookCategories { get; } = new();
-    public ObservableCollection<StatAllocationRowViewModel> StatAllocationRows { get; } = new();
-
-    /// <summary>The character's unspent points less those already pending in the rows.</summary>
-    public int AvailableStatPoints => Character.UnspentPoints - StatAllocationRows.Sum(r => r.Pending);
 
     public bool IsSkillSlotted(string skillId) => CombatSlots.Any(s => s.SlottedSkill?.SkillId == skillId);
 
@@ -504,43 +500,5 @@ public sealed partial class MainViewModel
         foreach (var bucket in Spellbook.Where(i => !i.IsSpell && !string.IsNullOrWhiteSpace(i.Skill.Category))
                      .GroupBy(i => i.Skill.Category!, System.StringComparer.OrdinalIgnoreCase))
             SpellbookCategories.Add(new SpellbookCategoryItem("cat:" + bucket.Key, SpellbookCategoryItem.DisplayLabel(bucket.Key), bucket.Count()));
-    }
-
-    /// <summary>
-    /// Follows the character's stats: the shared stat models take the new values, a row whose value
-    /// changed drops its pending points (they were committed), and all pending points are dropped
-    /// when they no longer fit the unspent points.
-    /// </summary>
-    private void SyncStatAllocation()
-    {
-        var rows = StatAllocationRows.ToDictionary(r => r.StatId);
-        StatAllocationRows.Clear();
-        foreach (var record in Character.Stats)
-        {
-            if (!rows.TryGetValue(record.StatId, out var row))
-                row = new StatAllocationRowViewModel(new AllocatableStatViewModel(record.StatId, record.Name));
-            else if (row.Value != record.Value)
-                row.Pending = 0;
-            row.Stat.Value = record.Value;
-            row.Stat.Cap = record.Cap;
-            StatAllocationRows.Add(row);
-        }
-
-        if (AvailableStatPoints < 0)
-        {
-            foreach (var row in StatAllocationRows)
-                row.Pending = 0;
-        }
-
-        UpdateStatAllocationGates();
-    }
-
-    /// <summary>A row can take one more point while points are left and its result is under the cap.</summary>
-    private void UpdateStatAllocationGates()
-    {
-        var left = AvailableStatPoints;
-        foreach (var row in StatAllocationRows)
-            row.CanIncrement = left > 0 && row.Resulting < row.Cap;
-        OnPropertyChanged(nameof(AvailableStatPoints));
     }
 }

@@ -10,7 +10,7 @@ namespace Portal.UI;
 /// the room, inventory, equipment, weather, titles and reputation snapshots. It holds no WPF type.
 /// PortalBootstrap calls most of it on the UI thread, but its ground-items, titles, reputation,
 /// location, weather and item-result callbacks call it from the event service's receive loop. The
-/// skill, slot and stat-allocation part is in MainViewModel.Progression.cs.
+/// skill and slot part is in MainViewModel.Progression.cs.
 /// </summary>
 public sealed partial class MainViewModel : ObservableState
 {
@@ -32,15 +32,6 @@ public sealed partial class MainViewModel : ObservableState
 
     public MainViewModel()
     {
-        // The terminal keeps as many lines as the settings ask for.
-        Chat.ScrollbackLimit = PortalSettings.Current.TerminalScrollbackLimit;
-        Character.PropertyChanged += (_, e) =>
-        {
-            if (e.PropertyName is nameof(CharacterState.Stats) or nameof(CharacterState.UnspentPoints))
-            {
-                SyncStatAllocation();
-            }
-        };
         CombatSlots = new ObservableCollection<CombatSlot>(Enumerable.Range(0, CombatSlotCount).Select(i => new CombatSlot(i)));
         MemorizedSpells = new ObservableCollection<MemorizedSpellSlot>(Enumerable.Range(0, MemorizedSpellCount).Select(i => new MemorizedSpellSlot(i)));
     }
