@@ -9,7 +9,12 @@ public enum ConnectionState
     Faulted
 }
 
-public sealed class ConnectionStateChangedEventArgs(ConnectionState newState) : EventArgs
+public sealed class ConnectionStateChangedEventArgs : EventArgs
 {
-    public ConnectionState NewState { get; } = newState;
+    public ConnectionStateChangedEventArgs(ConnectionState newState)
+    {
+        NewState = newState;
+    }
+
+    public ConnectionState NewState { get; }
 }

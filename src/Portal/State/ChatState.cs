@@ -217,10 +217,16 @@ public sealed class ChatState : ObservableState
     private static ChatChannel ParseChannel(string? channel) =>
         Enum.TryParse<ChatChannel>(channel, ignoreCase: true, out var parsed) ? parsed : ChatChannel.Default;
 
-    private sealed class SentCommand(string text, ChatCommandPurpose purpose)
+    private sealed class SentCommand
     {
-        public string Text { get; } = text;
-        public ChatCommandPurpose Purpose { get; set; } = purpose;
+        public SentCommand(string text, ChatCommandPurpose purpose)
+        {
+            Text = text;
+            Purpose = purpose;
+        }
+
+        public string Text { get; }
+        public ChatCommandPurpose Purpose { get; set; }
         public bool Echoed { get; set; }
         public bool RosterStarted { get; set; }
     }
