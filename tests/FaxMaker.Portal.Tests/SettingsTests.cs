@@ -69,7 +69,7 @@ public class SettingsTests(PortalFixture portal)
         var saved = await PostAsync(client, "Settings/SaveUpdateSettings", ("AutoUpdates", "true"), ("Occurrence.Frequency", "4"),
             ("Occurrence.StartDate", "2026-02-01 04:30"), ("UpdatesInstalledNotifications", "true"),
             ("NotificationRecipients", "ops@faxserver.test"), ("NotificationRecipients", "it@faxserver.test"));
-        var installed = JsonDocument.Parse(await client.GetStringAsync("Settings/InstallAvailableUpdates")).RootElement;
+        var installed = await PostAsync(client, "Settings/InstallAvailableUpdates");
 
         Assert.True(saved.GetProperty("success").GetBoolean(), saved.ToString());
         Assert.True(installed.GetProperty("success").GetBoolean(), installed.ToString());
@@ -79,6 +79,22 @@ public class SettingsTests(PortalFixture portal)
         Assert.Equal(["ops@faxserver.test", "it@faxserver.test"], settings.GetProperty("NotificationRecipients").EnumerateArray().Select(r => r.GetString()));
         Assert.Empty(settings.GetProperty("Updates").EnumerateArray());
         Assert.DoesNotContain("Web API Service, next major version", await client.GetStringAsync("Settings/Updates"));
+    }
+
+    [Fact]
+    public async Task UpdatesAreChangedAndInstalledOnlyByAUserWhoManagesSettingsAndOnlyByPost()
+    {
+        using HttpClient client = await portal.SignedOnClientAsync("anna", "anna1234");
+        using HttpClient admin = await portal.SignedOnClientAsync("admin", "admin123");
+
+        foreach (string action in new[] { "Settings/SaveUpdateSettings", "Settings/InstallAvailableUpdates" })
+        {
+            using HttpResponseMessage refused = await client.PostAsync(action, new FormUrlEncodedContent([KeyValuePair.Create("AutoUpdates", "true")]));
+            Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
+            Assert.StartsWith("/Home/Index?ReturnUrl=", refused.Headers.Location!.OriginalString);
+        }
+        using HttpResponseMessage get = await admin.GetAsync("Settings/InstallAvailableUpdates");
+        Assert.Equal(HttpStatusCode.NotFound, get.StatusCode);
     }
 
     [Theory]

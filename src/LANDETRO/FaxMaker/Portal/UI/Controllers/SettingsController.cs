@@ -175,6 +175,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
         }
 
         [HttpPost]
+        [FMPermissionsAuthorize(FMPermissions.ManageSettings)]
         public ActionResult SaveUpdateSettings(UpdatesConfigurationModel model)
         {
             try
@@ -201,7 +202,8 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
             }
         }
 
-        [HttpGet]
+        [HttpPost]
+        [FMPermissionsAuthorize(FMPermissions.ManageSettings)]
         public ActionResult InstallAvailableUpdates()
         {
             try

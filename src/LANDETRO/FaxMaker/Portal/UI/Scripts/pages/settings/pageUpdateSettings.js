@@ -21,7 +21,7 @@
     }
     document.getElementById('updates-check').addEventListener('click', check);
     document.getElementById('updates-install').addEventListener('click', function () {
-        settingsHelper.send(list.getAttribute('data-install'), null, status, check);
+        settingsHelper.send(list.getAttribute('data-install'), new URLSearchParams(), status, check);
     });
     var form = document.getElementById('updates-form');
     form.addEventListener('submit', function (e) {
