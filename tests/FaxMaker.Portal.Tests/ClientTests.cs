@@ -134,6 +134,11 @@ public class ClientTests(PortalFixture portal)
     [Fact]
     public async Task PrintedTiffOpensTheSendPageAndIsGoneOnceSent()
     {
+        using (HttpClient anonymous = portal.CreateClient())
+        {
+            using HttpResponseMessage refused = await anonymous.PostAsync("ClientPrinter/UploadFax", new ByteArrayContent([0x49, 0x49, 0x2A, 0x00]));
+            Assert.Equal(HttpStatusCode.Found, refused.StatusCode);
+        }
         using HttpClient client = await portal.SignedOnClientAsync("anna", "anna1234");
         Assert.Equal("True", await client.GetStringAsync("ClientPrinter/CheckServer"));
 

@@ -10,6 +10,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
         public static string Extension = ".tif";
 
         [HttpPost]
+        [Authorize]
         public JsonResult UploadFax()
         {
             JsonResult json;
