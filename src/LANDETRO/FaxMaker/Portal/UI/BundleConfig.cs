@@ -251,9 +251,21 @@ namespace LANDETRO.FaxMaker.Portal.UI
             var messagesScriptLocale = messagesScript.ToString();
             var messagesScriptDebug = messagesScriptLocale + ".js";
             var messagesScriptRelease = messagesScriptLocale + ".min.js";
-            var messagesScriptBundle = GetScriptBundle(isDebug, "~/resources", messagesScriptRelease,
+            var messagesScriptBundle = GetScriptBundle(isDebug, GetMessagesBundleName(culture), messagesScriptRelease,
                                                         new[] { messagesScriptDebug });
-            bundles.Add(messagesScriptBundle);
+            lock (bundles)
+            {
+                bundles.Add(messagesScriptBundle);
+            }
+        }
+
+        /// <summary>
+        /// The "~/resources" messages bundle of a UI language: each language has its own, so a
+        /// session in one language does not change the messages of another.
+        /// </summary>
+        public static string GetMessagesBundleName(CultureInfo culture)
+        {
+            return culture == null ? "~/resources" : "~/resources/" + culture.TwoLetterISOLanguageName.ToLowerInvariant();
         }
 
         private static ScriptBundle GetScriptBundle(bool isDebug, string bundleName, string releaseFile, string[] debugFiles)

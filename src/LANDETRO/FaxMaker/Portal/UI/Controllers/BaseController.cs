@@ -29,12 +29,13 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
             //authenticate the user automatically where possible
             AuthenticationHelper.AutoAuthenticateUser(filterContext.HttpContext);
 
-            //register the localized bundles again for every new session
-            if (Session.IsNewSession)
+            //register the localized bundles again for every new session, and for a language that has none yet
+            var culture = System.Threading.Thread.CurrentThread.CurrentUICulture;
+            if (Session.IsNewSession || System.Web.Optimization.BundleTable.Bundles.GetBundleFor(BundleConfig.GetMessagesBundleName(culture)) == null)
             {
-                // The bundle table is shared by all users, so the culture of the newest session
-                // picks the "~/resources" messages file for everyone.
-                BundleConfig.RegisterBundles(System.Web.Optimization.BundleTable.Bundles, System.Threading.Thread.CurrentThread.CurrentUICulture);
+                // Each UI language has its own messages bundle, so this adds or renews the one of
+                // this session's culture only.
+                BundleConfig.RegisterBundles(System.Web.Optimization.BundleTable.Bundles, culture);
             }
             base.OnAuthorization(filterContext);
         }
