@@ -383,20 +383,24 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 try
                 {
                     var tempContacts = JsonConvert.DeserializeObject<List<DeleteContactModel>>(contacts);
+                    result = tempContacts.Count > 0;
                     foreach (DeleteContactModel contact in tempContacts)
                     {
+                        // Every contact must be deleted for the whole deletion to succeed.
+                        bool deleted = false;
                         if (contact.ContactType == AddressBookContactType.FmPrivate)
                         {
-                            result = WCFClient.DeletePersonalAddressBookContact(identity.FMIdentity.Guid, contact.Id);
+                            deleted = WCFClient.DeletePersonalAddressBookContact(identity.FMIdentity.Guid, contact.Id);
                         }
                         else if (contact.ContactType == AddressBookContactType.FmShared)
                         {
-                            result = WCFClient.DeleteSharedAddressBookContact(identity.FMIdentity.Guid, contact.Id);
+                            deleted = WCFClient.DeleteSharedAddressBookContact(identity.FMIdentity.Guid, contact.Id);
                         }
                         else if (contact.ContactType == AddressBookContactType.ExchangePrivate && this.HasExchange)
                         {
-                            result = WCFClient.DeleteExchangeAddressBookContact(identity.FMIdentity.Name, identity.Password, identity.FMIdentity.Email, contact.Id);
+                            deleted = WCFClient.DeleteExchangeAddressBookContact(identity.FMIdentity.Name, identity.Password, identity.FMIdentity.Email, contact.Id);
                         }
+                        result &= deleted;
                     }
 
                     if (result)

@@ -391,7 +391,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 model.ScopeDateTo = report.Scope.Type == ScopeType.SelectedDateRange ? report.Scope.DateRange.DateTo.Value.ToShortDateString() : string.Empty;
                 model.GroupById = (int)Helper.GetMappedGroupBy(report.ReportType);
                 model.ExportFormatId = (int)report.ExportFormat;
-                model.ReportTypeId = (int)report.ReportType;
+                model.ReportTypeId = (int)Helper.GetReportType(report.ReportType);
                 IList<ReportFilterModel> filters = new List<ReportFilterModel>();
                 ReportFilterModel filterModel;
                 foreach (ReportFilter reportFilter in report.Filters)
@@ -442,7 +442,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 model.ScopeDateTo = report.Scope.Type == ScopeType.SelectedDateRange ? report.Scope.DateRange.DateTo.Value.ToShortDateString() : string.Empty;
                 model.GroupById = (int)Helper.GetMappedGroupBy(report.ReportType);
                 model.ExportFormatId = (int)report.ExportFormat;
-                model.ReportTypeId = (int)report.ReportType;
+                model.ReportTypeId = (int)Helper.GetReportType(report.ReportType);
                 IList<ReportFilterModel> filters = new List<ReportFilterModel>();
                 ReportFilterModel filterModel;
                 foreach (ReportFilter reportFilter in report.Filters)
@@ -526,13 +526,13 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 else
                 {
                     Logger.Instance.Error("Report could not be downloaded because it was not generated");
-                    res = File(new byte[0], string.Empty, "downloadError");
+                    res = File(new byte[0], "application/octet-stream", "downloadError");
                 }
             }
             catch (Exception ex)
             {
                 Logger.Instance.Error(ex);
-                res = File(new byte[0], string.Empty, "downloadError");
+                res = File(new byte[0], "application/octet-stream", "downloadError");
             }
             finally
             {

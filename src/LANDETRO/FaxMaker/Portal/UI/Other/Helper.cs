@@ -278,7 +278,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
                 };
                 var directionFilter = GetFilter((int) FilterType.Direction, ReportingStrings.drpReportForDirection, Filter.ControlType.Dropdown, values);
 
-                var senderFilter = GetFilter((int) FilterType.Sender, ReportingStrings.drpReportForHostName, Filter.ControlType.Textbox, null);
+                var senderFilter = GetFilter((int) FilterType.Sender, ReportingStrings.drpReportForUserEmail, Filter.ControlType.Textbox, null);
 
                 // This is a separate list instance from the fax status values, so the two
                 // drop-downs do not share item objects.

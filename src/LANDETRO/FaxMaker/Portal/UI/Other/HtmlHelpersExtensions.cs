@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Web.Mvc;
 using System.Web.Mvc.Ajax;
 using System.Web.Routing;
@@ -54,7 +55,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
 
             // Existing attributes are kept, so href and class already set take precedence over
             // matching keys here.
-            tag.MergeAttributes(new RouteValueDictionary(htmlAttributes));
+            tag.MergeAttributes(HtmlHelper.AnonymousObjectToHtmlAttributes(htmlAttributes));
 
             return MvcHtmlString.Create(tag.ToString());
         }
@@ -76,11 +77,11 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
             // back rather than failing.
             if (File.Exists(Path.Combine(physicalPath, localizationReadyFilename)))
             {
-                return UrlHelper.GenerateContentUrl(Path.Combine(folder, localizationReadyFilename), urlHelper.RequestContext.HttpContext);
+                return UrlHelper.GenerateContentUrl(VirtualPathUtility.AppendTrailingSlash(folder) + localizationReadyFilename, urlHelper.RequestContext.HttpContext);
             }
 
             localizationReadyFilename = string.Format("{0}.{1}", filename, extension);
-            return UrlHelper.GenerateContentUrl(Path.Combine(folder, localizationReadyFilename), urlHelper.RequestContext.HttpContext);
+            return UrlHelper.GenerateContentUrl(VirtualPathUtility.AppendTrailingSlash(folder) + localizationReadyFilename, urlHelper.RequestContext.HttpContext);
         }
     }
 }

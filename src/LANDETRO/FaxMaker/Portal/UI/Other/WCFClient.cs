@@ -513,11 +513,8 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
                     if (response != null && response.Length > 0)
                     {
                         memoryStream.Write(response, 0, response.Length);
+                        index += response.Length;
                     }
-
-                    // A null response throws NullReferenceException here, even though the check
-                    // above lets null through.
-                    index += response.Length;
                 }
 
                 return memoryStream.ToArray();
