@@ -91,27 +91,30 @@ public static class ImageLoader
         // A lookup plus an LRU move is not atomic, so both run under the lock.
         lock (_cacheLock)
         {
-            // Find is a linear search, at most 200 nodes at the cap.
+            // The node search is linear, at most 200 nodes at the cap.
             if (_cache.TryGetValue(id, out var existing))
             {
                 cached = existing;
 
-                // LRU touch: move key to the front (most-recently-used).
-                var node = _lru.Find(id);
+                // LRU touch: move key to the front (most-recently-used). The key is matched
+                // ignoring case, as the cache matches it.
+                var node = _lru.First;
+                while (node != null && !string.Equals(node.Value, id, StringComparison.OrdinalIgnoreCase)) node = node.Next;
                 // Reusing the node moves it without allocating a new one.
                 if (node != null) { _lru.Remove(node); _lru.AddFirst(node); }
             }
         }
 
-        // Even on a hit the assignment is queued, so a later miss for an earlier id could still
-        // land after it.
+        // Even on a hit the assignment is queued; every queued write lands only while its id is
+        // still the one bound, so a rebind or clear since then wins.
         if (cached != null)
         {
             // Application.Current must exist; this assumes a running WPF application.
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
                 // The cached bitmap is frozen, so one instance can back many images.
-                img.Source = cached;
+                if (GetSourceId(img) == id)
+                    img.Source = cached;
             });
             // A hit never touches the resolver.
             return;
@@ -141,7 +144,8 @@ public static class ImageLoader
                 // Clearing is marshalled, because the Image may only be touched on its own thread.
                 Application.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    img.Source = null;
+                    if (GetSourceId(img) == id)
+                        img.Source = null;
                 });
                 // Nothing is cached for a failed lookup, so the next bind for this id resolves
                 // again.
@@ -201,13 +205,16 @@ public static class ImageLoader
                         }
                     }
 
-                    // This image always gets its bitmap, whether or not it was cached.
-                    img.Source = bitmap;
+                    // This image gets its bitmap, whether or not it was cached, unless its id was
+                    // rebound or cleared while this load was pending.
+                    if (GetSourceId(img) == id)
+                        img.Source = bitmap;
                 }
                 catch
                 {
                     // Decode boundary: do not let a corrupted file take down the window.
-                    img.Source = null;
+                    if (GetSourceId(img) == id)
+                        img.Source = null;
                 }
             });
         }
@@ -216,9 +223,10 @@ public static class ImageLoader
             // Resolve threw: clear the source on the UI thread.
             Application.Current.Dispatcher.BeginInvoke(() =>
             {
-                // The clear is queued like every other write, so it may land after a newer bind on
-                // the same image and blank it.
-                img.Source = null;
+                // The clear is queued like every other write, so it is skipped once a newer bind
+                // has replaced this id.
+                if (GetSourceId(img) == id)
+                    img.Source = null;
             });
         }
     }
