@@ -51,28 +51,30 @@ public sealed class PortalBootstrap : IAsyncDisposable {
     public double CommandsPerSecond {
         get {
             var cutoff = DateTime.UtcNow.AddSeconds(-60);
+            // RecordCommandSent enqueues under the same lock, so no timestamp sent while the
+            // queue is drained and restored is lost.
             lock (_commandTimestamps) {
                 // The queue is in send order, so stale entries sit at the head and trimming stops
                 // at the first timestamp inside the window.
                 while (_commandTimestamps.TryPeek(out var ts) && ts < cutoff) {
                     _commandTimestamps.TryDequeue(out _);
                 }
-            }
-            int count = 0;
-            // Peek at remaining timestamps without dequeuing
-            var tempQueue = new ConcurrentQueue<DateTime>();
-            foreach (var ts in _commandTimestamps) {
-                if (ts >= cutoff) {
-                    count++;
-                    tempQueue.Enqueue(ts);
+                int count = 0;
+                // Peek at remaining timestamps without dequeuing
+                var tempQueue = new ConcurrentQueue<DateTime>();
+                foreach (var ts in _commandTimestamps) {
+                    if (ts >= cutoff) {
+                        count++;
+                        tempQueue.Enqueue(ts);
+                    }
                 }
+                // Drain and restore to avoid modifying the queue in-place during enumeration
+                _commandTimestamps.Clear();
+                foreach (var ts in tempQueue) {
+                    _commandTimestamps.Enqueue(ts);
+                }
+                return count / 60.0;
             }
-            // Drain and restore to avoid modifying the queue in-place during enumeration
-            _commandTimestamps.Clear();
-            foreach (var ts in tempQueue) {
-                _commandTimestamps.Enqueue(ts);
-            }
-            return count / 60.0;
         }
     }
     /// <summary>
@@ -89,7 +91,9 @@ public sealed class PortalBootstrap : IAsyncDisposable {
     }
 
     internal void RecordCommandSent() {
-        _commandTimestamps.Enqueue(DateTime.UtcNow);
+        lock (_commandTimestamps) {
+            _commandTimestamps.Enqueue(DateTime.UtcNow);
+        }
     }
 
     /// <summary>
@@ -396,12 +400,15 @@ public sealed class PortalBootstrap : IAsyncDisposable {
                         if (sendResult.IsSuccess) {
                             // These two entries are added only after the send succeeds. A response
                             // that arrives before this line finds no pending entry and records no
-                            // sample.
-                            _pendingPings[pingCorrelationId] = pingStart;
-                            // _latencyProbeIds outlives _pendingPings so late output from a probe
-                            // is still hidden from chat. IsLatencyProbe expires these entries
-                            // after 30 s.
-                            _latencyProbeIds[pingCorrelationId] = pingStart;
+                            // sample. They are written under the lock that the event and UI
+                            // threads read them under.
+                            lock (_pendingPingsLock) {
+                                _pendingPings[pingCorrelationId] = pingStart;
+                                // _latencyProbeIds outlives _pendingPings so late output from a
+                                // probe is still hidden from chat. IsLatencyProbe expires these
+                                // entries after 30 s.
+                                _latencyProbeIds[pingCorrelationId] = pingStart;
+                            }
                             using (var timeoutCts = new CancellationTokenSource(TimeSpan.FromSeconds(5)))
                             using (var combined = CancellationTokenSource.CreateLinkedTokenSource(ct, timeoutCts.Token)) {
                                 try {
