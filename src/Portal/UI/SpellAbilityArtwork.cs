@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.IO;
-using System.Reflection;
 
 namespace Portal.UI;
 
@@ -20,10 +19,9 @@ internal static class SpellAbilityArtwork
     // Pack + runtime lookup base. Pack URI is preferred because the asset is
     // included in the compiled binary; otherwise a file next to the executable
     // is used so the assets folder can also be shipped loose.
-    private const string ResourcePrefix = "Portal.UI.Assets.Images.SpellsAbilities.";
     /// <summary>
-    /// The pack URI names the Portal.UI assembly. The existence check, however, inspects the
-    /// executing assembly's manifest resources under ResourcePrefix.
+    /// The pack URI names the Portal.UI assembly's WPF resources, which is also where the
+    /// existence check looks.
     /// </summary>
     private const string PackPrefix     = "pack://application:,,,/Portal.UI;component/Assets/Images/SpellsAbilities/";
 
@@ -97,7 +95,7 @@ internal static class SpellAbilityArtwork
             try
             {
                 // The stream is opened only to test for presence and is disposed immediately.
-                using var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(ResourcePrefix + f);
+                using var stream = Application.GetResourceStream(new Uri(PackPrefix + f))?.Stream;
                 return stream != null;
             }
             catch { return false; }
