@@ -27,6 +27,15 @@ public class SettingsTests
     }
 
     [Fact]
+    public void ExtendedPaletteIndexesEightToFifteenAreTheBrightColors()
+    {
+        // Parse builds WPF brushes, so the palette lookup it uses for 38;5;n is read directly.
+        var xterm = typeof(TerminalColors).GetMethod("XtermRgb", BindingFlags.NonPublic | BindingFlags.Static)!;
+        Assert.Equal(new uint[] { 0xAA0000, 0x555555, 0xFF5555, 0xFFFF55, 0xFFFFFF },
+            new[] { 1, 8, 9, 11, 15 }.Select(i => (uint)xterm.Invoke(null, new object[] { i })!));
+    }
+
+    [Fact]
     public void SavedSettingsLoadBackWithOutOfRangeValuesClamped()
     {
         var settings = PortalSettings.Current;

@@ -551,7 +551,8 @@ public static class TerminalColors
                         break;
                     }
                 case 39:
-                    style = style with { Foreground = null };
+                    // Default foreground also drops a category set by a palette hex.
+                    style = style with { Foreground = null, Color = TerminalColor.Default };
                     break;
                 case >= 30 and <= 37:
                     style = style with { Foreground = Ansi16Rgb((uint)(code - 30), false) };
@@ -624,7 +625,7 @@ public static class TerminalColors
         if (index < 16)
         {
             // Xterm indices 8 to 15 are the bright versions of 0 to 7.
-            return Ansi16Rgb((uint)index, index >= 8);
+            return Ansi16Rgb((uint)(index % 8), index >= 8);
         }
 
         if (index < 232)
