@@ -105,8 +105,6 @@ public sealed class FirstRunService : IDisposable
             }
         }
 
-        // Persist reads fields without the lock, so a concurrent change can be saved in a mixed
-        // state.
         Persist();
         // Events are raised outside the lock so handlers can reenter the service.
         CategoryCovered?.Invoke(this, category);
@@ -133,9 +131,13 @@ public sealed class FirstRunService : IDisposable
         try
         {
             var settings = PortalSettings.Current;
-            settings.FirstRunCompleted = _isCompleted;
-            settings.FirstRunDismissed = _isDismissed;
-            settings.FirstRunCategoriesCovered = (int)_categoriesCovered;
+            // The fields are read under the lock, so a concurrent change cannot be saved half-made.
+            lock (_gate)
+            {
+                settings.FirstRunCompleted = _isCompleted;
+                settings.FirstRunDismissed = _isDismissed;
+                settings.FirstRunCategoriesCovered = (int)_categoriesCovered;
+            }
             // Any exception from settings access or Save is swallowed, so in-memory state can run
             // ahead of what is saved.
             settings.Save();

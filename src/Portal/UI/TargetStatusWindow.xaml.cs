@@ -13,9 +13,11 @@ public partial class TargetStatusWindow : Window
         InitializeComponent();
         _target = target ?? throw new ArgumentNullException(nameof(target));
         // PropertyChanged may be raised from a non-UI thread, so the refresh is marshalled to the
-        // UI thread. This handler is never detached, so the target object keeps a reference to the
-        // window.
-        _target.PropertyChanged += (_, _) => Dispatcher.Invoke(Refresh);
+        // UI thread. The handler is detached when the window closes, so the target object does
+        // not keep the closed window.
+        System.ComponentModel.PropertyChangedEventHandler onTargetChanged = (_, _) => Dispatcher.Invoke(Refresh);
+        _target.PropertyChanged += onTargetChanged;
+        Closed += (_, _) => _target.PropertyChanged -= onTargetChanged;
         Refresh();
     }
 

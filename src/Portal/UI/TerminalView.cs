@@ -151,10 +151,11 @@ namespace Portal.UI
         private void OnCollectionChanged(object? sender, NotifyCollectionChangedEventArgs e)
         {
             // Collection events raised off the UI thread are re-posted to the dispatcher, because
-            // FlowDocument blocks may only be touched on the thread that owns them.
+            // FlowDocument blocks may only be touched on the thread that owns them. A posted event
+            // of a source replaced meanwhile is dropped, since Rebuild read the new one.
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.BeginInvoke(new Action(() => OnCollectionChanged(sender, e)));
+                Dispatcher.BeginInvoke(new Action(() => { if (ReferenceEquals(sender, _observable)) OnCollectionChanged(sender, e); }));
                 return;
             }
 
