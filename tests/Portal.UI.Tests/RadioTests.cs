@@ -38,6 +38,22 @@ public class RadioTests
     }
 
     [Fact]
+    public void SavingSettingsBeforeAnyStationPlaysKeepsTheLastStation()
+    {
+        Directory.CreateDirectory(TestHome.PortalFolder);
+        File.WriteAllText(Path.Combine(TestHome.PortalFolder, "radio_settings.json"), "{\"LastStationId\":\"jazz\"}");
+
+        using (var radio = new RadioPlayerService())
+        {
+            radio.SaveWindowPlacement(10, 20, 800, 500, true);
+        }
+
+        using var reloaded = new RadioPlayerService();
+        Assert.Equal("jazz", reloaded.LastStationId);
+        Assert.True(reloaded.GetWindowPlacement().AlwaysOnTop);
+    }
+
+    [Fact]
     public void ServerCatalogueAndPreferencesDriveStationsAndFavouritesAreSavedBack()
     {
         var vm = new MainViewModel();

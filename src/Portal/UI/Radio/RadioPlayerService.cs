@@ -901,7 +901,7 @@ public sealed class RadioPlayerService : IDisposable
         var settings = new RadioSettings
         {
             Volume = Volume,
-            LastStationId = CurrentStation?.Id ?? string.Empty,
+            LastStationId = CurrentStation?.Id ?? LastStationId,
             IsMuted = IsMuted,
             Window = _windowPlacement
         };
