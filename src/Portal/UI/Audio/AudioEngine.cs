@@ -547,9 +547,10 @@ namespace Portal.UI.Audio
 
         private void RemoveVoice(string voiceId)
         {
+            PlaybackVoice? voice;
             lock (_gate)
             {
-                _voices.Remove(voiceId);
+                _voices.Remove(voiceId, out voice);
 
                 // Also remove from active loops if this was a loop
                 var loopKey = _activeLoops.FirstOrDefault(kvp => kvp.Value == voiceId).Key;
@@ -557,6 +558,8 @@ namespace Portal.UI.Audio
                     _activeLoops.Remove(loopKey);
             }
 
+            // The ended or failed voice is disposed so its player releases the clip.
+            voice?.Dispose();
             AudioDiagnostics.ActiveVoices = _voices.Count;
         }
 
