@@ -175,16 +175,17 @@ namespace Portal.UI.Audio
         public void StopLoop(string eventId, double fadeSeconds = 1.0)
         {
             string? voiceId = null;
+            PlaybackVoice? voice;
 
             lock (_gate)
             {
                 if (!_registry.TryResolveEvent(eventId, out AudioCue cue) || cue == null
                     || !_activeLoops.Remove(cue.CueKey, out voiceId))
                     return;
+                _voices.TryGetValue(voiceId, out voice);
             }
 
-            // _voices is read here outside _gate.
-            if (voiceId != null && _voices.TryGetValue(voiceId, out var voice))
+            if (voice != null)
             {
                 // Fading to zero with stopOnComplete lets the voice's PlaybackEnded remove it from
                 // _voices later.
