@@ -326,16 +326,17 @@ namespace Portal.UI.Audio
             // Duplicate suppression
             if (!allowDuplicate)
             {
-                // _recentEvents is read here without _gate, while the maintenance tick and other
-                // callers change it under the lock.
-                if (_recentEvents.TryGetValue(eventId, out var lastTime))
+                lock (_gate)
                 {
-                    // Window is 0.5 s: an event stamped at t=10.0 is suppressed until t=10.5
-                    // unless allowDuplicate is set.
-                    if ((DateTime.UtcNow - lastTime) < _duplicateSuppressionWindow)
+                    if (_recentEvents.TryGetValue(eventId, out var lastTime))
                     {
-                        AudioDiagnostics.CueSkipped(cue.CueKey, PlayResult.DuplicateSuppressed);
-                        return PlayResult.DuplicateSuppressed;
+                        // Window is 0.5 s: an event stamped at t=10.0 is suppressed until t=10.5
+                        // unless allowDuplicate is set.
+                        if ((DateTime.UtcNow - lastTime) < _duplicateSuppressionWindow)
+                        {
+                            AudioDiagnostics.CueSkipped(cue.CueKey, PlayResult.DuplicateSuppressed);
+                            return PlayResult.DuplicateSuppressed;
+                        }
                     }
                 }
             }
