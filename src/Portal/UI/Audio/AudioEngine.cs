@@ -392,6 +392,7 @@ namespace Portal.UI.Audio
 
             if (!opened)
             {
+                voice.Dispose();
                 AudioDiagnostics.CueSkipped(cue.CueKey, PlayResult.MissingAsset);
                 return PlayResult.MissingAsset;
             }
@@ -467,6 +468,7 @@ namespace Portal.UI.Audio
                 // Start at 0 and fade in
                 if (!voice.OpenAndPlay(assetPath ?? string.Empty, 0))
                 {
+                    voice.Dispose();
                     AudioDiagnostics.CueSkipped(cue.CueKey, PlayResult.MissingAsset);
                     return PlayResult.MissingAsset;
                 }
@@ -477,6 +479,7 @@ namespace Portal.UI.Audio
                 var opened = voice.OpenAndPlay(assetPath ?? string.Empty, effectiveGain);
                 if (!opened)
                 {
+                    voice.Dispose();
                     AudioDiagnostics.CueSkipped(cue.CueKey, PlayResult.MissingAsset);
                     return PlayResult.MissingAsset;
                 }
