@@ -32,9 +32,9 @@ public sealed class PlaybackVoice : IDisposable
     /// <summary>True while an actual clip is loaded and not yet finished.</summary>
     public bool IsPlaying
     {
-        // Before the clip opens, NaturalDuration has no time span and reading it throws, so
-        // callers should not poll this right after OpenAndPlay.
-        get { lock (_gate) return !_disposed && _player.Source is not null && _player.Position < _player.NaturalDuration.TimeSpan; }
+        // Before the clip opens, or after it failed to, NaturalDuration has no time span and this
+        // is false.
+        get { lock (_gate) return !_disposed && _player.Source is not null && _player.NaturalDuration.HasTimeSpan && _player.Position < _player.NaturalDuration.TimeSpan; }
     }
 
     public double CurrentVolume { get { lock (_gate) return _player.Volume; } }
