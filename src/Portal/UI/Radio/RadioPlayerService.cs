@@ -312,8 +312,10 @@ public sealed class RadioPlayerService : IDisposable
     /// </summary>
     private void StartPlaybackTimeout(RadioStation station)
     {
+        // A timeout still pending (Play's, after a synchronous StartMedia failure) is cancelled
+        // so only the newest one can report.
+        CancelPlaybackTimeout();
         var timeoutCts = new CancellationTokenSource();
-        // Overwrites the field without cancelling; callers cancel the previous source first.
         _playbackTimeoutCts = timeoutCts;
 
         _ = Task.Run(async () =>
