@@ -18,7 +18,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
     /// </summary>
     public static class HtmlHelpersExtensions
     {
-        public static MvcHtmlString ResourceHelper(this HtmlHelper ajaxHelper, string keyName)
+        public static MvcHtmlString ResourceHelper(this HtmlHelper htmlHelper, string keyName)
         {
             // A new ResourceManager is built on each call; GetString uses the current UI culture
             // and returns null for an unknown key, which yields an empty output.
