@@ -348,7 +348,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
         /// </summary>
         public static UserSettingsModel GetUserSettings(string userId)
         {
-            var ud = WCFClient.GetUserSettings(userId);
+            var userSettings = WCFClient.GetUserSettings(userId);
 
             string signature = null;
             string coverpage = null;
@@ -365,22 +365,22 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
             GroupBy groupBy;
             ReportExportFormat format;
 
-            if (ud != null)
+            if (userSettings != null)
             {
-                signature = ud.Signature;
-                coverpage = ud.Coverpage;
-                resolution = ud.Resolution;
-                billingCode = ud.BillingCode;
-                useCoverpage = (ud.UseCoverpage != false);
+                signature = userSettings.Signature;
+                coverpage = userSettings.Coverpage;
+                resolution = userSettings.Resolution;
+                billingCode = userSettings.BillingCode;
+                useCoverpage = (userSettings.UseCoverpage != false);
 
-                scopeType = ud.ReportsScope.Type;
+                scopeType = userSettings.ReportsScope.Type;
                 // Dates are kept only for a selected date range. Every other scope leaves both strings
                 // empty, and the view then relies on the scope type alone.
-                scopeDateFrom = ud.ReportsScope.Type == ScopeType.SelectedDateRange ? ud.ReportsScope.DateRange.DateFrom.Value.ToShortDateString() : string.Empty;
-                scopeDateTo = ud.ReportsScope.Type == ScopeType.SelectedDateRange ? ud.ReportsScope.DateRange.DateTo.Value.ToShortDateString() : string.Empty;
-                groupBy = ud.ReportsGroupBy;
-                format = ud.ReportsExport;
-                pollingSeconds = ud.MonitorPollingInSeconds;
+                scopeDateFrom = userSettings.ReportsScope.Type == ScopeType.SelectedDateRange ? userSettings.ReportsScope.DateRange.DateFrom.Value.ToShortDateString() : string.Empty;
+                scopeDateTo = userSettings.ReportsScope.Type == ScopeType.SelectedDateRange ? userSettings.ReportsScope.DateRange.DateTo.Value.ToShortDateString() : string.Empty;
+                groupBy = userSettings.ReportsGroupBy;
+                format = userSettings.ReportsExport;
+                pollingSeconds = userSettings.MonitorPollingInSeconds;
             }
             else
             {
