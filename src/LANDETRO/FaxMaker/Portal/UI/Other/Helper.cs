@@ -30,8 +30,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
         /// </summary>
         public static SelectListItem GetDefaultFrequency()
         {
-            IEnumerable<SelectListItem> value = GetFrequencyItems();
-            return value.FirstOrDefault(x => x.Value == FrequencyType.Daily.GetStringValue());
+            return GetFrequencyItems().FirstOrDefault(x => x.Value == FrequencyType.Daily.GetStringValue());
         }
 
         /// <summary>
