@@ -155,14 +155,12 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
         /// </summary>
         public static string GetLines(string lastSyncIdentifier)
         {
-            string json = ReadJsonFile("lines.txt");
-            return json;
+            return ReadJsonFile("lines.txt");
         }
 
         public static string GetQueuedFaxes(string lastSyncIdentifier)
         {
-            string json = ReadJsonFile("queue.txt");
-            return json;
+            return ReadJsonFile("queue.txt");
         }
 
         /// <summary>
@@ -170,8 +168,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
         /// </summary>
         public static string GetQueuedFax(string faxId)
         {
-            string json = ReadJsonFile("faxProperties.txt");
-            return json;
+            return ReadJsonFile("faxProperties.txt");
         }
 
         /// <summary>
@@ -182,7 +179,6 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
         {
             string tempPath = HttpContext.Current.Server.MapPath("~/temp");
             string filename = Path.Combine(tempPath, "sms.txt");
-            StringBuilder sb = new StringBuilder();
             using (StreamReader sr = new StreamReader(filename))
             {
                 return sr.ReadToEnd();
