@@ -623,11 +623,11 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
             get
             {
                 var identity = SessionHelper.AuthenticatedUser;
-                var session = Session[hasExchangeIdentifier];
+                var storedValue = Session[hasExchangeIdentifier];
 
-                if (session != null)
+                if (storedValue != null)
                 {
-                    return (bool)session;
+                    return (bool)storedValue;
                 }
 
                 try
@@ -638,10 +638,10 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                         return false;
                     }
 
-                    bool r = WCFClient.HasExchange(identity.FMIdentity.Name, identity.Password, identity.FMIdentity.Email);
-                    LANDETRO.FaxMaker.Portal.UI.Other.Logger.Instance.Info("HasExchange Completed: " + r);
-                    Session[hasExchangeIdentifier] = r;
-                    return r;
+                    bool hasExchange = WCFClient.HasExchange(identity.FMIdentity.Name, identity.Password, identity.FMIdentity.Email);
+                    LANDETRO.FaxMaker.Portal.UI.Other.Logger.Instance.Info("HasExchange Completed: " + hasExchange);
+                    Session[hasExchangeIdentifier] = hasExchange;
+                    return hasExchange;
                 }
                 catch (Exception ex)
                 {
