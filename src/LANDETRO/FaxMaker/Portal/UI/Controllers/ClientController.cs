@@ -218,7 +218,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 return GetJson(false, new FaxResult() { Error = ErrorCode.RecipientMissing });
             }
 
-            string[] recipients = document.To.Split(',').ToArray();
+            string[] recipients = document.To.Split(',');
 
             for (int i = 0; i < recipients.Length; i++)
             {
