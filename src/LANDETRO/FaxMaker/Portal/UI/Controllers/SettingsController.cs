@@ -251,8 +251,8 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
                 return result;
             }
 
-            FaxResolution fr;
-            if (!Enum.TryParse(model.ResolutionId.ToString(), out fr))
+            FaxResolution resolution;
+            if (!Enum.TryParse(model.ResolutionId.ToString(), out resolution))
             {
                 result.ErrorMessage = SettingsStrings.Invalid_Resolution;
                 return result;
@@ -261,7 +261,7 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
             //at this stage, all entered values are all valid...
             result.Signature = model.Signature;
             result.Coverpage = model.Coverpage;
-            result.Resolution = fr;
+            result.Resolution = resolution;
             result.BillingCode = model.BillingCode;
             result.UseCoverpage = model.UseCoverpage;
             return result;
