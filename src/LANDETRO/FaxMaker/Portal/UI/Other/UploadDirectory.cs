@@ -29,14 +29,14 @@ namespace LANDETRO.FaxMaker.Portal.UI.Other
 
             // Only what the stream's buffer holds is copied, whatever its position, so the whole
             // content gets written even when the caller has already read the stream.
-            var copySream = new MemoryStream(stream.ToArray());
-            copySream.Seek(0, SeekOrigin.Begin);
+            var copyStream = new MemoryStream(stream.ToArray());
+            copyStream.Seek(0, SeekOrigin.Begin);
 
             //save the file
             using (FileStream fs = new FileStream(fullPath, FileMode.Create, FileAccess.Write))
             {
-                copySream.WriteTo(fs);
-                copySream.Dispose();
+                copyStream.WriteTo(fs);
+                copyStream.Dispose();
             }
         }
 
