@@ -296,15 +296,15 @@ namespace LANDETRO.FaxMaker.Portal.UI.Controllers
         {
             try
             {
-                ExportModel errorModel = ValidateExportValues(model);
-                if (!errorModel.Valid)
+                ExportModel validatedModel = ValidateExportValues(model);
+                if (!validatedModel.Valid)
                 {
-                    return GetJson(errorModel.Valid, errorModel.ErrorMessage);
+                    return GetJson(validatedModel.Valid, validatedModel.ErrorMessage);
                 }
 
                 var dateRange = new DateRange();
-                dateRange.DateFrom = errorModel.DateFrom;
-                dateRange.DateTo = errorModel.DateTo;
+                dateRange.DateFrom = validatedModel.DateFrom;
+                dateRange.DateTo = validatedModel.DateTo;
                 ReportExportFormat exportFormat = ReportExportFormat.CSV;
                 string exportName = string.Format(ReportingStrings.ArchiveExportFileName, model.Category, dateRange.DateFrom.Value.ToString("yyyy-MM-dd"), dateRange.DateTo.Value.ToString("yyyy-MM-dd"));
                 byte[] bReport = WCFClient.GetReport(exportName, model.Category, exportFormat, dateRange, null);
