@@ -353,7 +353,7 @@ public sealed class AudioEventRegistry
         // only feeds the display name. Worked example: "laugh" gives event "social.laugh", key
         // "social-laugh", path "Social/social-laugh.wav", and display name "Social emote: laugh".
         // A repeated id in this list throws from Register.
-        foreach (var (id, file) in new[]
+        foreach (var (id, displayWord) in new[]
         {
             ("burp", "burp"), ("fart", "fart"), ("laugh", "laugh"), ("giggle", "giggle"), ("cackle", "cackle"),
             ("sneeze", "sneeze"), ("cough", "cough"), ("snore", "snore"), ("cry", "cry"), ("sob", "sob"),
@@ -363,7 +363,7 @@ public sealed class AudioEventRegistry
         })
         {
             // Every emote shares priority 30, a 3-second cooldown and a concurrency cap of 2.
-            Register($"social.{id}", BuildCue($"social-{id}", $"Social emote: {file}", cat, $"Social/social-{id}.wav", AudioCuePlaybackMode.OneShot, 30, 3, 2));
+            Register($"social.{id}", BuildCue($"social-{id}", $"Social emote: {displayWord}", cat, $"Social/social-{id}.wav", AudioCuePlaybackMode.OneShot, 30, 3, 2));
         }
     }
 
