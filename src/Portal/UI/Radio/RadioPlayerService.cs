@@ -196,11 +196,11 @@ public sealed class RadioPlayerService : IDisposable
         {
             // Volume is kept as 0..1 and sent to the player as 0..100; e.g. 0.456 becomes 46, and
             // 1.7 is clamped to 1 and becomes 100.
-            var v = Math.Clamp(value, 0, 1);
-            lock (_sync) _volume = v;
+            var clamped = Math.Clamp(value, 0, 1);
+            lock (_sync) _volume = clamped;
             if (_player is not null)
             {
-                _player.Volume = (int)Math.Round(v * 100);
+                _player.Volume = (int)Math.Round(clamped * 100);
             }
         }
     }
