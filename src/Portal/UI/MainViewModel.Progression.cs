@@ -405,8 +405,8 @@ public sealed class SpellbookItem : INotifyPropertyChanged
             "spells" => IsSpell,
             "abilities" => !IsSpell,
             // Any other value that is not a category key matches everything.
-            var legacy when legacy.StartsWith("cat:", System.StringComparison.Ordinal) =>
-                string.Equals(Skill.Category, legacy.Substring(4), System.StringComparison.OrdinalIgnoreCase),
+            var categoryKey when categoryKey.StartsWith("cat:", System.StringComparison.Ordinal) =>
+                string.Equals(Skill.Category, categoryKey.Substring(4), System.StringComparison.OrdinalIgnoreCase),
             _ => true
         };
         // When the kind doesn't match, the search text is never examined.
