@@ -391,11 +391,11 @@ public sealed class PortalBootstrap : IAsyncDisposable {
                     if (_connection.State == ConnectionState.Connected && _isSessionActive) {
                         var pingStart = DateTime.UtcNow;
                         var pingCorrelationId = Guid.NewGuid().ToString("N");
-                        var describePayload = new CommandRequestPayload("ping");
+                        var pingPayload = new CommandRequestPayload("ping");
                         var envelope = new MessageEnvelope(
                             ProtocolVersion.Current, MessageCategory.Command,
                             "command.request", pingCorrelationId, null,
-                            ProtocolSerializer.SerializePayload(describePayload));
+                            ProtocolSerializer.SerializePayload(pingPayload));
                         var sendResult = await _connection.SendAsync(envelope, ct).ConfigureAwait(false);
                         if (sendResult.IsSuccess) {
                             // These two entries are added only after the send succeeds. A response
