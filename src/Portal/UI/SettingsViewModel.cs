@@ -68,7 +68,7 @@ namespace Portal.UI
 
         public IReadOnlyList<(string Key, string DisplayName)> Presets { get; } = TerminalColorPresets.PresetList;
 
-        private string _selectedPreset = "PortalDefault";
+        private string _selectedPreset = TerminalColorPresets.PortalDefaultKey;
 
         public ObservableCollection<SettingsPreviewLine> PreviewLines { get; } = new();
 
@@ -90,11 +90,11 @@ namespace Portal.UI
             // Rows are split by catalog Section, and every row reports edits through
             // OnColorChanged so the preset match and the preview stay current.
             TerminalColorRows = new ObservableCollection<TerminalColorRowViewModel>(
-                TerminalColorCatalog.Categories.Where(c => c.Section == "terminal")
+                TerminalColorCatalog.Categories.Where(c => c.Section == TerminalColorCatalog.SectionTerminal)
                     .Select(c => new TerminalColorRowViewModel(c, OnColorChanged)));
 
             ChatColorRows = new ObservableCollection<TerminalColorRowViewModel>(
-                TerminalColorCatalog.Categories.Where(c => c.Section == "chat")
+                TerminalColorCatalog.Categories.Where(c => c.Section == TerminalColorCatalog.SectionChat)
                     .Select(c => new TerminalColorRowViewModel(c, OnColorChanged)));
 
             // This must run after both row collections exist, because LoadFromSettings iterates
@@ -162,7 +162,7 @@ namespace Portal.UI
         }
 
         /// <summary>Applies the default color scheme.</summary>
-        public void ApplyDefaultPreset() => ApplyPreset("PortalDefault");
+        public void ApplyDefaultPreset() => ApplyPreset(TerminalColorPresets.PortalDefaultKey);
 
         /// <summary>Reloads the saved per-account colors into this view model.</summary>
         public void RestoreSavedPreset()
