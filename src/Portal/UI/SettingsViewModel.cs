@@ -576,53 +576,53 @@ namespace Portal.UI
             PreviewLines.Clear();
 
             // Room entry: title, description, exits, then items and equipment.
-            PreviewLines.Add(ld(lc("The Crossroads of Valorian", "roomTitle", bold: true)));
-            PreviewLines.Add(ld(lc("You stand at an ancient stone crossroads beneath towering oak trees. ", "roomDescription"), lc("A weathered fountain sits in the center of the square.", "roomDescription")));
-            PreviewLines.Add(ld(lc("A narrow trail disappears into the dark forest to the north, while a ", "roomDescription"), lc("cobblestone road leads south toward the city gates.", "roomDescription")));
-            PreviewLines.Add(ld(lc("Obvious exits: ", "roomDescription"), lc("north", "exitDirection", bold: true), lc(", ", "roomDescription"), lc("south", "exitDirection", bold: true), lc(", ", "roomDescription"), lc("east", "exitDirection", bold: true), lc(", west", "exitDirection", bold: true)));
-            PreviewLines.Add(ld(lc("A rusty iron sword lies here.", "itemLoot")));
-            PreviewLines.Add(ld(lc("A small leather pouch rests beside the fountain.", "itemLoot")));
-            PreviewLines.Add(ld(lc(">> Equipment: ", "equipmentInventory", bold: true), lc("Iron Helm [head], ", "equipmentInventory"), lc("Chain Mail [chest]", "equipmentInventory")));
-            PreviewLines.Add(ld(lc(">> Inventory: ", "equipmentInventory", bold: true), lc("Health Potion x2, Torch x1", "equipmentInventory")));
+            PreviewLines.Add(Line(Segment("The Crossroads of Valorian", "roomTitle", bold: true)));
+            PreviewLines.Add(Line(Segment("You stand at an ancient stone crossroads beneath towering oak trees. ", "roomDescription"), Segment("A weathered fountain sits in the center of the square.", "roomDescription")));
+            PreviewLines.Add(Line(Segment("A narrow trail disappears into the dark forest to the north, while a ", "roomDescription"), Segment("cobblestone road leads south toward the city gates.", "roomDescription")));
+            PreviewLines.Add(Line(Segment("Obvious exits: ", "roomDescription"), Segment("north", "exitDirection", bold: true), Segment(", ", "roomDescription"), Segment("south", "exitDirection", bold: true), Segment(", ", "roomDescription"), Segment("east", "exitDirection", bold: true), Segment(", west", "exitDirection", bold: true)));
+            PreviewLines.Add(Line(Segment("A rusty iron sword lies here.", "itemLoot")));
+            PreviewLines.Add(Line(Segment("A small leather pouch rests beside the fountain.", "itemLoot")));
+            PreviewLines.Add(Line(Segment(">> Equipment: ", "equipmentInventory", bold: true), Segment("Iron Helm [head], ", "equipmentInventory"), Segment("Chain Mail [chest]", "equipmentInventory")));
+            PreviewLines.Add(Line(Segment(">> Inventory: ", "equipmentInventory", bold: true), Segment("Health Potion x2, Torch x1", "equipmentInventory")));
 
             // NPCs & players.
-            PreviewLines.Add(ld(lc("A traveling merchant is standing here.", "friendlyNpc")));
-            PreviewLines.Add(ld(lc("A Valorian city guard watches the road.", "friendlyNpc")));
-            PreviewLines.Add(ld(lc("A snarling forest wolf prowls nearby.", "hostileNpc")));
-            PreviewLines.Add(ld(lc("A goblin raider is lurking in the shadows.", "hostileNpc")));
-            PreviewLines.Add(ld(lc("Aric the Warrior is standing here.", "playerName")));
-            PreviewLines.Add(ld(lc("Elowen the Mage is standing here.", "playerName")));
+            PreviewLines.Add(Line(Segment("A traveling merchant is standing here.", "friendlyNpc")));
+            PreviewLines.Add(Line(Segment("A Valorian city guard watches the road.", "friendlyNpc")));
+            PreviewLines.Add(Line(Segment("A snarling forest wolf prowls nearby.", "hostileNpc")));
+            PreviewLines.Add(Line(Segment("A goblin raider is lurking in the shadows.", "hostileNpc")));
+            PreviewLines.Add(Line(Segment("Aric the Warrior is standing here.", "playerName")));
+            PreviewLines.Add(Line(Segment("Elowen the Mage is standing here.", "playerName")));
 
             // Combat, spells, healing, and gains.
-            PreviewLines.Add(ld(lc("The goblin raider strikes you for ", "combatDamage"), lc("12", "combatDamage", bold: true), lc(" damage!", "combatDamage")));
-            PreviewLines.Add(ld(lc("You strike the goblin raider for ", "combatDamage"), lc("18", "combatDamage", bold: true), lc(" damage.", "combatDamage")));
-            PreviewLines.Add(ld(lc("Elowen casts a shimmering shield of protection.", "magicSpell")));
-            PreviewLines.Add(ld(lc("The merchant restores ", "healing"), lc("15", "healing", bold: true), lc(" health.", "healing")));
-            PreviewLines.Add(ld(lc("You gain ", "expReward"), lc("45", "expReward", bold: true), lc(" experience points.", "expReward")));
-            PreviewLines.Add(ld(lc("You receive ", "currency"), lc("12", "currency", bold: true), lc(" gold coins.", "currency")));
+            PreviewLines.Add(Line(Segment("The goblin raider strikes you for ", "combatDamage"), Segment("12", "combatDamage", bold: true), Segment(" damage!", "combatDamage")));
+            PreviewLines.Add(Line(Segment("You strike the goblin raider for ", "combatDamage"), Segment("18", "combatDamage", bold: true), Segment(" damage.", "combatDamage")));
+            PreviewLines.Add(Line(Segment("Elowen casts a shimmering shield of protection.", "magicSpell")));
+            PreviewLines.Add(Line(Segment("The merchant restores ", "healing"), Segment("15", "healing", bold: true), Segment(" health.", "healing")));
+            PreviewLines.Add(Line(Segment("You gain ", "expReward"), Segment("45", "expReward", bold: true), Segment(" experience points.", "expReward")));
+            PreviewLines.Add(Line(Segment("You receive ", "currency"), Segment("12", "currency", bold: true), Segment(" gold coins.", "currency")));
 
             // Messages, errors, and death.
-            PreviewLines.Add(ld(lc("[System] ", "systemMessage", bold: true), lc("Your health is getting low.", "systemMessage")));
-            PreviewLines.Add(ld(lc("[World] ", "broadcast", bold: true), lc("A distant bell rings across Valorian.", "broadcast")));
-            PreviewLines.Add(ld(lc("[Gossip] ", "broadcast", bold: true), lc("Thorn: Anyone for the goblin caves?", "broadcast")));
-            PreviewLines.Add(ld(lc("[Tell] ", "privateCommunication", bold: true), lc("Elowen tells you, \"Watch your back!\"", "privateCommunication")));
-            PreviewLines.Add(ld(lc("[Party] ", "party", bold: true), lc("Aric: Let's move out.", "party")));
-            PreviewLines.Add(ld(lc("Error: ", "error", bold: true), lc("You cannot go that way.", "error")));
-            PreviewLines.Add(ld(lc("Warning: ", "error"), lc("Your weapon is at low durability.", "systemMessage")));
-            PreviewLines.Add(ld(lc("You have been slain!", "combatDamage", bold: true)));
-            PreviewLines.Add(ld(lc("You feel the cold embrace of death...", "systemMessage")));
+            PreviewLines.Add(Line(Segment("[System] ", "systemMessage", bold: true), Segment("Your health is getting low.", "systemMessage")));
+            PreviewLines.Add(Line(Segment("[World] ", "broadcast", bold: true), Segment("A distant bell rings across Valorian.", "broadcast")));
+            PreviewLines.Add(Line(Segment("[Gossip] ", "broadcast", bold: true), Segment("Thorn: Anyone for the goblin caves?", "broadcast")));
+            PreviewLines.Add(Line(Segment("[Tell] ", "privateCommunication", bold: true), Segment("Elowen tells you, \"Watch your back!\"", "privateCommunication")));
+            PreviewLines.Add(Line(Segment("[Party] ", "party", bold: true), Segment("Aric: Let's move out.", "party")));
+            PreviewLines.Add(Line(Segment("Error: ", "error", bold: true), Segment("You cannot go that way.", "error")));
+            PreviewLines.Add(Line(Segment("Warning: ", "error"), Segment("Your weapon is at low durability.", "systemMessage")));
+            PreviewLines.Add(Line(Segment("You have been slain!", "combatDamage", bold: true)));
+            PreviewLines.Add(Line(Segment("You feel the cold embrace of death...", "systemMessage")));
 
             // Ambient narrative and mixed-colour lines.
-            PreviewLines.Add(ld(lc("The moon hangs low over Valorian, casting long shadows", "roomDescription")));
-            PreviewLines.Add(ld(lc("across the cobblestones. A cool breeze carries the scent of damp earth and woodsmoke.", "roomDescription")));
-            PreviewLines.Add(ld(lc("Heavy rain pours from the darkened sky, turning the stone road into a shallow river of mud.", "roomDescription")));
-            PreviewLines.Add(ld(lc("Thunder rumbles in the distance.", "systemMessage")));
-            PreviewLines.Add(ld(lc("You ", "normalText"), lc("find", "itemLoot", bold: true), lc(" a ", "normalText"), lc("crystal wand", "magicSpell"), lc(" amongst the ", "normalText"), lc("rubble", "roomDescription"), lc(".", "normalText")));
-            PreviewLines.Add(ld(lc("> ", "promptInput", bold: true), lc("look", "promptInput")));
+            PreviewLines.Add(Line(Segment("The moon hangs low over Valorian, casting long shadows", "roomDescription")));
+            PreviewLines.Add(Line(Segment("across the cobblestones. A cool breeze carries the scent of damp earth and woodsmoke.", "roomDescription")));
+            PreviewLines.Add(Line(Segment("Heavy rain pours from the darkened sky, turning the stone road into a shallow river of mud.", "roomDescription")));
+            PreviewLines.Add(Line(Segment("Thunder rumbles in the distance.", "systemMessage")));
+            PreviewLines.Add(Line(Segment("You ", "normalText"), Segment("find", "itemLoot", bold: true), Segment(" a ", "normalText"), Segment("crystal wand", "magicSpell"), Segment(" amongst the ", "normalText"), Segment("rubble", "roomDescription"), Segment(".", "normalText")));
+            PreviewLines.Add(Line(Segment("> ", "promptInput", bold: true), Segment("look", "promptInput")));
         }
 
         /// <summary>A single coloured segment of a preview line.</summary>
-        private TerminalSegment lc(string text, string key, bool bold = false)
+        private TerminalSegment Segment(string text, string key, bool bold = false)
         {
             // Each segment gets an explicit brush from the draft color, with the catalog default
             // as fallback, so the preview shows unsaved colors.
@@ -637,7 +637,7 @@ namespace Portal.UI
         }
 
         /// <summary>Joins coloured segments into a single preview line.</summary>
-        internal static SettingsPreviewLine ld(params TerminalSegment[] segments) => new(segments);
+        internal static SettingsPreviewLine Line(params TerminalSegment[] segments) => new(segments);
 
         // --- Utility helpers ----------------------------------------------
 
