@@ -52,8 +52,8 @@ public static class TerminalColorPresets
         IReadOnlyDictionary<string, string> preset)
     {
         foreach (var kvp in preset)
-            if (!actual.TryGetValue(kvp.Key, out var a) ||
-                !string.Equals(a, kvp.Value, System.StringComparison.OrdinalIgnoreCase))
+            if (!actual.TryGetValue(kvp.Key, out var actualHex) ||
+                !string.Equals(actualHex, kvp.Value, System.StringComparison.OrdinalIgnoreCase))
                 return false;
         return true;
     }
