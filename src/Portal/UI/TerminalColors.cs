@@ -206,7 +206,7 @@ public static class TerminalColors
                     {
                         // This code is reached only for lowercase letters. GreyscaleRgb gives the
                         // actual mapping.
-                        style = style with { Foreground = GreyscaleRgb((char)letter) };
+                        style = style with { Foreground = GreyscaleRgb(letter) };
                         return 3;
                     }
                 }
@@ -244,7 +244,7 @@ public static class TerminalColors
                 var letter = text[index + 3];
                 if (letter is >= 'a' and <= 'z')
                 {
-                    style = style with { Background = GreyscaleRgb((char)letter) };
+                    style = style with { Background = GreyscaleRgb(letter) };
                     return 4;
                 }
             }
