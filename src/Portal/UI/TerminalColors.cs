@@ -179,9 +179,9 @@ public static class TerminalColors
                 {
                     // Only the RGB is applied here. The bright flag is not used, so |!r and |!R
                     // give the same color.
-                    if (index + 2 < text.Length && TryNamedColor(text[index + 2], out var bg, out var bgBright))
+                    if (index + 2 < text.Length && TryNamedColor(text[index + 2], out var rgb, out var isBright))
                     {
-                        style = style with { Foreground = bg };
+                        style = style with { Foreground = rgb };
                         return 3;
                     }
 
@@ -257,11 +257,11 @@ public static class TerminalColors
                 return 2 + bgDigits;
             }
 
-            if (TryNamedColor(marker, out var n, out var b))
+            if (TryNamedColor(marker, out var rgb, out var isBright))
             {
                 // A lowercase letter gives the bright form here too. For example, |[r gives
                 // 0xFF5555.
-                style = style with { Background = b ? Brighten(n) : n };
+                style = style with { Background = isBright ? Brighten(rgb) : rgb };
                 return 3;
             }
 
