@@ -15,7 +15,7 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                User user = FindUser(userId);
+                User user = Store.Current.FindUserById(userId);
                 return user == null ? new Contact[0] : user.Contacts.Select(c => Fill(new Contact { Id = c.Id, Owner = true }, c)).ToArray();
             }
         }
@@ -24,7 +24,7 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                User user = FindUser(userId);
+                User user = Store.Current.FindUserById(userId);
                 return user != null && Add(user.Contacts, new Contact(), contact);
             }
         }
@@ -33,7 +33,7 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                User user = FindUser(userId);
+                User user = Store.Current.FindUserById(userId);
                 return user != null && Update(user.Contacts.Find(c => c.Id == contact.Id), contact);
             }
         }
@@ -42,7 +42,7 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                User user = FindUser(userId);
+                User user = Store.Current.FindUserById(userId);
                 return user != null && user.Contacts.RemoveAll(c => c.Id == contactId) > 0;
             }
         }
@@ -59,7 +59,7 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                return FindUser(userId) != null && Add(Store.Current.SharedContacts, new SharedContact { OwnerId = userId }, contact);
+                return Store.Current.FindUserById(userId) != null && Add(Store.Current.SharedContacts, new SharedContact { OwnerId = userId }, contact);
             }
         }
 
@@ -125,11 +125,6 @@ namespace FaxServer
             }
         }
 
-        private static User FindUser(string userId)
-        {
-            return Store.Current.Users.Find(u => u.Id == userId);
-        }
-
         /// <summary>
         /// The user whose mailbox the mail server opens for this e-mail and password; null if none.
         /// </summary>
@@ -144,7 +139,7 @@ namespace FaxServer
         /// </summary>
         private static bool MayEdit(string userId, SharedContact contact)
         {
-            User user = FindUser(userId);
+            User user = Store.Current.FindUserById(userId);
             return user != null && (contact.OwnerId == userId || user.Permissions.Contains(FMPermissions.AllowAddressBookEdit));
         }
 

@@ -60,6 +60,14 @@ namespace FaxServer
         }
 
         /// <summary>
+        /// The user with this id; null if none.
+        /// </summary>
+        public User FindUserById(string userId)
+        {
+            return Users.Find(u => u.Id == userId);
+        }
+
+        /// <summary>
         /// The user whose name or e-mail is the login and whose password this is; null if none.
         /// </summary>
         public User FindUser(string login, string password)

@@ -10,7 +10,7 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                User user = Store.Current.Users.Find(u => u.Id == userId);
+                User user = Store.Current.FindUserById(userId);
                 return user == null ? null : user.Settings;
             }
         }
@@ -19,7 +19,7 @@ namespace FaxServer
         {
             lock (Store.Current)
             {
-                User user = userSettings == null ? null : Store.Current.Users.Find(u => u.Id == userSettings.ObjectId);
+                User user = userSettings == null ? null : Store.Current.FindUserById(userSettings.ObjectId);
                 if (user == null)
                 {
                     return false;
