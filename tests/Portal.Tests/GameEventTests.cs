@@ -89,7 +89,7 @@ public sealed class GameEventTests(GameServerFixture server)
         await GameClient.WaitUntilAsync(() => alice.Party.StatusMembers.Count == 2 && alice.Party.Roster.Count == 2);
         Assert.Equal("Alys", alice.Party.LeaderName);
         Assert.Contains(alice.Party.StatusMembers, m => m.CharacterName == "Borin" && !m.IsLeader && m.Online);
-        Assert.True(bob.Party.InParty);
+        await GameClient.WaitUntilAsync(() => bob.Party.InParty);
 
         await new PartyService(bob.Connection).SendChatAsync("hello");
         await GameClient.WaitUntilAsync(() => alice.Chat.Messages.Any(m => m.Channel == ChatChannel.Party && m.Text.Contains("hello")));
